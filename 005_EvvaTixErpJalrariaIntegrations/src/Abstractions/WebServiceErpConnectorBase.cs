@@ -23,8 +23,8 @@ public abstract class WebServiceErpConnectorBase : IErpConnector
     protected readonly string ApiKey;
     protected readonly string ApiSecret;
 
-    private string? _cachedToken;
-    private DateTime _tokenExpiry = DateTime.MinValue;
+    protected string? _cachedToken;
+    protected DateTime _tokenExpiry = DateTime.MinValue;
 
     public abstract string ErpType { get; }
 
@@ -95,6 +95,16 @@ public abstract class WebServiceErpConnectorBase : IErpConnector
         // responses.
         response.EnsureSuccessStatusCode();
         return response;
+    }
+
+    /// <summary>
+    /// {service}?{ad}={değer}&amp;... adresine tek GET isteği atar ve JSON yanıtı DataTable olarak okur.
+    /// </summary>
+    protected async Task<DataTable> GetTableAsync(string service, params (string Name, string Value)[] query)
+    {
+        var queryString = string.Join("&", query.Select(q => $"{q.Name}={Uri.EscapeDataString(q.Value)}"));
+        using var response = await GetAsync(query.Length == 0 ? service : $"{service}?{queryString}");
+        return await ResponseToDataTableAsync(response);
     }
 
     /// <summary>

@@ -1,5 +1,6 @@
 using System.Data;
 
+using EvvaTix.Erp.Jalraria.Domain.Erp;
 using EvvaTix.Erp.Jalraria.Integrations.Abstractions;
 
 namespace EvvaTix.Erp.Jalraria.Integrations.Dia;
@@ -11,6 +12,9 @@ public sealed class DiaErpConnector : WebServiceErpConnectorBase
 {
     public override string ErpType => "Dia";
 
+    private static readonly (string Employees, string EmployeeDetails, string AttendanceSummaries, string EarningDeductions) Sources
+        = Domain.Erp.ErpType.Dia.GetDefaultSourceNames();
+
     public DiaErpConnector(string baseUrl, string companyCode, string userName, string password,
         string apiKey = "", string apiSecret = "")
         : base(baseUrl, companyCode, userName, password, apiKey, apiSecret) { }
@@ -21,26 +25,21 @@ public sealed class DiaErpConnector : WebServiceErpConnectorBase
     /// </summary>
     protected override string? GetTokenUrl() => null; // Dia API Key ile çalışır, OAuth yok
 
-    /// <summary>
-    /// This method is not async, so the exception is thrown at the call itself, before any Task
-    /// exists. This differs from the Logo Bulut connector, where the throw waits until the task is
-    /// awaited.
-    /// </summary>
-    public override Task<DataTable> GetPersonelListesiAsync()
-        => throw new NotImplementedException("Dia ERP entegrasyonu henüz tamamlanmadı.");
+    public override async Task<DataTable> GetPersonelListesiAsync()
+        => PersonelColumns.AddAdSoyad(await GetTableAsync(Sources.Employees));
 
     public override Task<DataTable> GetPersonelBilgiAsync(string tc)
-        => throw new NotImplementedException("Dia ERP entegrasyonu henüz tamamlanmadı.");
+        => GetTableAsync(Sources.EmployeeDetails, ("tc", tc));
 
     public override Task<DataTable> GetPuantajNetAsync(string tc, string yil, string ay)
-        => throw new NotImplementedException("Dia ERP entegrasyonu henüz tamamlanmadı.");
+        => GetTableAsync(Sources.AttendanceSummaries, ("tc", tc), ("yil", yil), ("ay", ay));
 
     public override Task<DataTable> GetKykTanimAsync()
-        => throw new NotImplementedException("Dia ERP entegrasyonu henüz tamamlanmadı.");
+        => GetTableAsync(Sources.EarningDeductions);
 
     public override Task<DataTable> GetKykBrutOranAsync(string sicilNo, string yil, string ay)
-        => throw new NotImplementedException("Dia ERP entegrasyonu henüz tamamlanmadı.");
+        => GetTableAsync(Sources.AttendanceSummaries, ("sicilNo", sicilNo), ("yil", yil), ("ay", ay));
 
     public override Task<DataTable> GetPuantajKesintileriAsync(string yil, string ay)
-        => throw new NotImplementedException("Dia ERP entegrasyonu henüz tamamlanmadı.");
+        => GetTableAsync(Sources.AttendanceSummaries, ("yil", yil), ("ay", ay));
 }

@@ -1,5 +1,7 @@
 using System.Data;
+using System.Text.Json;
 
+using EvvaTix.Erp.Jalraria.Domain.Erp;
 using EvvaTix.Erp.Jalraria.Integrations.Abstractions;
 
 namespace EvvaTix.Erp.Jalraria.Integrations.LogoBulutErp;
@@ -13,6 +15,9 @@ namespace EvvaTix.Erp.Jalraria.Integrations.LogoBulutErp;
 public sealed class LogoBulutErpConnector : WebServiceErpConnectorBase
 {
     public override string ErpType => "LogoBulutErp";
+
+    private static readonly (string Employees, string EmployeeDetails, string AttendanceSummaries, string EarningDeductions) Sources
+        = Domain.Erp.ErpType.LogoBulutErp.GetDefaultSourceNames();
 
     public LogoBulutErpConnector(string baseUrl, string companyCode, string userName, string password,
         string apiKey = "", string apiSecret = "")
@@ -29,30 +34,50 @@ public sealed class LogoBulutErpConnector : WebServiceErpConnectorBase
     }
 
     /// <summary>
-    /// Because this method is async, the NotImplementedException is stored in the returned task and
-    /// surfaces only when the task is awaited, not at the call.
+    /// Token URL'ine kullanıcı bilgileriyle (OAuth2 password grant; client = ApiKey/ApiSecret) POST
+    /// atar; access_token önbelleğe alınır, expires_in verilmişse süresi dolana kadar kullanılır.
     /// </summary>
-    public override async Task<DataTable> GetPersonelListesiAsync()
+    protected override async Task<string?> GetTokenAsync()
     {
-        throw new NotImplementedException("Logo Bulut ERP entegrasyonu henüz tamamlanmadı. API dokümantasyonuna göre implement edilecek.");
+        var tokenUrl = GetTokenUrl();
+        var cached = await base.GetTokenAsync();
+        if (cached is not null || tokenUrl is null)
+        {
+            return cached;
+        }
+
+        using var response = await HttpClient.PostAsync(tokenUrl, new FormUrlEncodedContent(new Dictionary<string, string>
+        {
+            ["grant_type"] = "password",
+            ["username"] = UserName,
+            ["password"] = Password,
+            ["client_id"] = ApiKey,
+            ["client_secret"] = ApiSecret,
+        }));
+        response.EnsureSuccessStatusCode();
+        using var json = JsonDocument.Parse(await response.Content.ReadAsStringAsync());
+        _cachedToken = json.RootElement.GetProperty("access_token").GetString();
+        _tokenExpiry = json.RootElement.TryGetProperty("expires_in", out var expiresIn)
+            ? DateTime.UtcNow.AddSeconds(expiresIn.GetInt32())
+            : DateTime.MinValue;
+        return _cachedToken;
     }
 
-    /// <summary>
-    /// All remaining queries throw the same way, so callers must handle NotImplementedException or
-    /// never pick this ERP type.
-    /// </summary>
-    public override async Task<DataTable> GetPersonelBilgiAsync(string tc)
-        => throw new NotImplementedException("Logo Bulut ERP entegrasyonu henüz tamamlanmadı.");
+    public override async Task<DataTable> GetPersonelListesiAsync()
+        => PersonelColumns.AddAdSoyad(await GetTableAsync(Sources.Employees));
 
-    public override async Task<DataTable> GetPuantajNetAsync(string tc, string yil, string ay)
-        => throw new NotImplementedException("Logo Bulut ERP entegrasyonu henüz tamamlanmadı.");
+    public override Task<DataTable> GetPersonelBilgiAsync(string tc)
+        => GetTableAsync(Sources.EmployeeDetails, ("tc", tc));
 
-    public override async Task<DataTable> GetKykTanimAsync()
-        => throw new NotImplementedException("Logo Bulut ERP entegrasyonu henüz tamamlanmadı.");
+    public override Task<DataTable> GetPuantajNetAsync(string tc, string yil, string ay)
+        => GetTableAsync(Sources.AttendanceSummaries, ("tc", tc), ("yil", yil), ("ay", ay));
 
-    public override async Task<DataTable> GetKykBrutOranAsync(string sicilNo, string yil, string ay)
-        => throw new NotImplementedException("Logo Bulut ERP entegrasyonu henüz tamamlanmadı.");
+    public override Task<DataTable> GetKykTanimAsync()
+        => GetTableAsync(Sources.EarningDeductions);
 
-    public override async Task<DataTable> GetPuantajKesintileriAsync(string yil, string ay)
-        => throw new NotImplementedException("Logo Bulut ERP entegrasyonu henüz tamamlanmadı.");
+    public override Task<DataTable> GetKykBrutOranAsync(string sicilNo, string yil, string ay)
+        => GetTableAsync(Sources.AttendanceSummaries, ("sicilNo", sicilNo), ("yil", yil), ("ay", ay));
+
+    public override Task<DataTable> GetPuantajKesintileriAsync(string yil, string ay)
+        => GetTableAsync(Sources.AttendanceSummaries, ("yil", yil), ("ay", ay));
 }
