@@ -73,8 +73,7 @@ public static partial class KestakipDatabaseProvisioner
 
         await using var connection = Open(connectionString, provider);
         await connection.OpenAsync();
-        foreach (var script in SchemaScripts(provider))
-            await ExecuteAsync(connection, script);
+        await EnsureSchemaAsync(connection, provider);
     }
 
     private static DbConnection Open(string connectionString, KestakipDbProvider provider) => provider switch
@@ -101,17 +100,14 @@ public static partial class KestakipDatabaseProvisioner
             KestakipDbProvider.PostgreSQL => "SELECT COUNT(*) FROM pg_database WHERE datname = @name",
             _ => "SELECT COUNT(*) FROM sys.databases WHERE name = @name",
         };
-        var parameter = command.CreateParameter();
-        parameter.ParameterName = "@name";
-        parameter.Value = databaseName;
-        command.Parameters.Add(parameter);
+        AddParameter(command, "@name", databaseName);
         return Convert.ToInt32(await command.ExecuteScalarAsync()) > 0;
     }
 
     // A database name can't be a parameter: it is quoted as an identifier instead.
     private static string CreateDatabaseSql(string databaseName, KestakipDbProvider provider) => provider switch
     {
-        KestakipDbProvider.MySQL => $"CREATE DATABASE `{databaseName.Replace("`", "``")}` CHARACTER SET utf8mb4 COLLATE utf8mb4_turkish_ci",
+        KestakipDbProvider.MySQL => $"CREATE DATABASE `{databaseName.Replace("`", "``")}` CHARACTER SET utf8mb4",
         KestakipDbProvider.PostgreSQL => $"CREATE DATABASE \"{databaseName.Replace("\"", "\"\"")}\" ENCODING 'UTF8'",
         _ => $"CREATE DATABASE [{databaseName.Replace("]", "]]")}]",
     };
