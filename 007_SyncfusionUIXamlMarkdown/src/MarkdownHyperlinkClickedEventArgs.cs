@@ -23,7 +23,7 @@ namespace Syncfusion.UI.Xaml.Markdown
         /// <param name="url">The URL of the clicked hyperlink</param>
         public MarkdownHyperlinkClickedEventArgs(string url)
         {
-            // Holds the clicked link's absolute URI string.
+            // Holds the clicked link's URI string, absolute unless the link is relative.
             Url = url;
             // Navigation proceeds unless a handler opts out. All handlers share this one object,
             // so the last value written wins.

@@ -34,8 +34,8 @@ namespace Syncfusion.UI.Xaml.Markdown
 
         /// <summary>
         /// Open lists, innermost on top. Its count equals ListLevel + 1 of the last list paragraph.
-        /// Any plain paragraph clears it, so a list interrupted by ordinary text restarts as a new
-        /// root list. Task items leave it untouched.
+        /// Any plain paragraph or other block clears it, so a list interrupted by ordinary text
+        /// restarts as a new root list. Task items leave it untouched.
         /// </summary>
         Stack<List> listStack = new Stack<List>();
 
@@ -47,7 +47,7 @@ namespace Syncfusion.UI.Xaml.Markdown
 
         /// <summary>
         /// Open block-quote sections, innermost on top. Its count matches the BlockQuoteLevel of
-        /// the last quoted paragraph, and any unquoted paragraph clears it.
+        /// the last quoted paragraph, and any unquoted paragraph or other block clears it.
         /// </summary>
         Stack<Section> blockQuoteStack = new Stack<Section>();
 
@@ -193,6 +193,7 @@ namespace Syncfusion.UI.Xaml.Markdown
 
             var document = richTextBox.Document;
             document.Blocks.Clear();
+            CloseListsAndQuotes();
 
             // Get markdown text from source or files
             string sourceText = GetMarkdownText(Source);
@@ -211,6 +212,11 @@ namespace Syncfusion.UI.Xaml.Markdown
                 {
                     foreach (IMdBlock block in markdownDocument.Blocks)
                     {
+                        // Any other block ends the open lists and quotes, so that later items
+                        // are not put before it.
+                        if (block is not MdParagraph)
+                            CloseListsAndQuotes();
+
                         // Only these four block types produce output; any other block type is
                         // skipped.
                         if (block is MdParagraph paragraph)
@@ -232,6 +238,15 @@ namespace Syncfusion.UI.Xaml.Markdown
                     }
                 }
             }
+            Settings.Apply(document);
+        }
+
+        private void CloseListsAndQuotes()
+        {
+            listStack.Clear();
+            currentListItem = null;
+            blockQuoteStack.Clear();
+            isPreviousParagraphQuoted = false;
         }
 
         private void RenderCodeBlock(MdCodeBlock mdCodeBlock, FlowDocument document)
@@ -538,7 +553,9 @@ namespace Syncfusion.UI.Xaml.Markdown
 
                 link.RequestNavigate += (sender, e) =>
                 {
-                    var args = new MarkdownHyperlinkClickedEventArgs(e.Uri.AbsoluteUri);
+                    // A relative link has no AbsoluteUri; it is handed on as written.
+                    string url = e.Uri.IsAbsoluteUri ? e.Uri.AbsoluteUri : e.Uri.OriginalString;
+                    var args = new MarkdownHyperlinkClickedEventArgs(url);
                     // Handlers run before the default action. Any handler setting Cancel stops
                     // both launching and clipboard copying.
                     HyperlinkClicked?.Invoke(this, args);
@@ -561,7 +578,7 @@ namespace Syncfusion.UI.Xaml.Markdown
                         }
                         else
                         {
-                            Clipboard.SetText(e.Uri.AbsoluteUri);
+                            Clipboard.SetText(url);
                         }
                     }
                     // Marked handled so the RichTextBox does not perform its own navigation.
