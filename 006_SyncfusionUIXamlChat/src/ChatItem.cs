@@ -9,6 +9,8 @@ using System.Windows.Input;
 using System.Windows.Media;
 namespace Syncfusion.UI.Xaml.Chat
 {
+    // The stand-in assembly also holds the Syncfusion.UI.Xaml.Grid namespace, which would hide WPF's Grid here.
+    using Grid = System.Windows.Controls.Grid;
     #region ChatItem
 
     /// <summary>

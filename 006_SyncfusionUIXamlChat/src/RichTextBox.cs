@@ -13,6 +13,8 @@ using System.ComponentModel;
 using Container = Syncfusion.Windows.Tools.Controls;
 namespace Syncfusion.UI.Xaml.Chat
 {
+    // The stand-in assembly also holds the Syncfusion.UI.Xaml.Grid namespace, which would hide WPF's Grid here.
+    using Grid = System.Windows.Controls.Grid;
     /// <summary>
     /// Represents RichTextBox
     /// </summary>
@@ -130,7 +132,7 @@ namespace Syncfusion.UI.Xaml.Chat
 
             if (scrollViewer != null && ParentControl.IsInputToolbarVisible && ParentControl.InputToolbarItems.Count > 0)
             {
-                if (ParentControl.InputToolbarPosition == InputToolbarPosition.Left)
+                if (ParentControl.InputToolbarPosition == ToolbarPosition.Left)
                 {
                     Grid.SetRow(scrollViewer, 1);
                     Grid.SetColumn(toolbar, 0);
