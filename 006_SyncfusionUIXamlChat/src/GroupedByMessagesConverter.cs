@@ -119,10 +119,10 @@ namespace Syncfusion.UI.Xaml.Chat
             }
 
             items.Add(d, message);
-            // The sorted position is shifted by one to match the header item placed first. The
+            // The sorted position is shifted by one when a header item is placed first. The
             // last key appends.
-            int index = items.IndexOfKey(d) + 1;
-            if (index == items.Count)
+            int index = items.IndexOfKey(d) + (this.FirstOrDefault() is HeaderItem ? 1 : 0);
+            if (index == this.Count)
             {
                 this.Add(message);
             }

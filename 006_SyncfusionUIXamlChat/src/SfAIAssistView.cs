@@ -908,7 +908,7 @@ namespace Syncfusion.UI.Xaml.Chat
             // SetCurrentValue gives each instance its own list without creating a local value, so
             // a later binding or assignment still takes effect. The Messages callback fires here,
             // but chatItemsControl is still null, so no source is built yet.
-            SetCurrentValue(MessagesProperty, new List<object>());
+            SetCurrentValue(MessagesProperty, new ObservableCollection<object>());
             Loaded += SfAIAssistView_Loaded;
             // Each instance gets its own collection instead of sharing a null default. Assigning
             // it runs OnResponseToolbarItemsChanged, which subscribes to CollectionChanged.
@@ -1547,13 +1547,14 @@ namespace Syncfusion.UI.Xaml.Chat
             // counts as a response.
             if (author != CurrentUser)
             {
-                chatItem.ResponseToolbarItems.Clear();
                 // An empty collection is filled with the four defaults before copying, so a
-                // response item never ends up with an empty toolbar from this method.
+                // response item never ends up with an empty toolbar from this method. The item is
+                // cleared afterwards, since filling also mirrors the defaults onto it.
                 if(ResponseToolbarItems.Count == 0)
                 {
                     InitializeDefaultResponseToolbarItems();
                 }
+                chatItem.ResponseToolbarItems.Clear();
                 // Copies keep the source item's Index, whereas copies added through
                 // CollectionChanged take the chat item's current count. The same item type is
                 // never shared: each chat item gets its own ResponseToolbarItem instances, and
