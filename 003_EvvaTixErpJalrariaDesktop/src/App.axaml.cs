@@ -204,14 +204,14 @@ public partial class App : System.Windows.Application
                     provisionedSettings.KestakipProvider);
 
                 // Web service mode only checks that a Base URL is present; no connection to it is
-                // attempted here. Only Direct mode is actually connected to.
+                // attempted here. Only Sql mode is actually connected to.
                 if (provisionedSettings.ErpConnectionMode == ErpConnectionMode.WebService &&
                     string.IsNullOrWhiteSpace(provisionedSettings.WebServiceErp.BaseUrl))
                 {
                     throw new InvalidOperationException("Web servis ERP için Base URL zorunludur.");
                 }
 
-                if (provisionedSettings.ErpConnectionMode == ErpConnectionMode.Direct)
+                if (provisionedSettings.ErpConnectionMode == ErpConnectionMode.Sql)
                 {
                     await KestakipDatabaseProvisioner.VerifyConnectionAsync(
                         KestakipDatabaseProvisioner.BuildErpConnectionString(

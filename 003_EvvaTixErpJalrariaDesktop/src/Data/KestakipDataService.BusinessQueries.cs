@@ -155,7 +155,7 @@ public sealed partial class KestakipDataService
         return cases;
     }
 
-    private async Task<Dictionary<string, string>> BuildPersonelMapAsync()
+    internal async Task<Dictionary<string, string>> BuildPersonelMapAsync()
     {
         var personel = await _erp.GetPersonelListesiAsync();
         var map = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
