@@ -47,8 +47,8 @@ public sealed class ErpConnectionsPage : UserControl
     }
 
     /// <summary>
-    /// Rereads settings and replaces the whole content tree; the previous panel is dropped so the
-    /// shared toolbar has one parent again.
+    /// Rereads settings and replaces the whole content tree; the shared toolbar moves from the
+    /// previous panel into the new one.
     /// </summary>
     private void BuildContent()
     {
@@ -58,8 +58,9 @@ public sealed class ErpConnectionsPage : UserControl
         var panel = new StackPanel { Margin = new Thickness(24), MaxWidth = 800 };
         scroll.Content = panel;
 
-        // The old panel is no longer the page content at this point, so the toolbar is added to
-        // the new panel without being detached first.
+        // The old panel still holds the toolbar, and an element can have only one parent, so it is
+        // taken out of the old panel first.
+        (_toolbar.Parent as Panel)?.Children.Remove(_toolbar);
         panel.Children.Add(_toolbar);
         panel.Children.Add(SectionTitle("Kesinti Takip Veritabanı"));
         panel.Children.Add(InfoGrid(new[]
