@@ -1,6 +1,7 @@
-// Stand-in for the vendor's licence registration (the vendor assembly is not served here). It keeps
-// the licence check in force: it holds no vendor key check, so no key it is given makes the
-// product licensed. The vendor's ValidateLicense reads the same state.
+// Stand-in for the vendor's licence registration (the vendor assembly is not served here; written
+// from this project's calls only). It keeps the licence check in force: it holds no vendor key
+// check, so no key it is given makes the product licensed. The vendor's ValidateLicense reads the
+// same state.
 namespace Syncfusion.Licensing;
 
 public static class SyncfusionLicenseProvider

@@ -1,4 +1,5 @@
-// Stand-in for the vendor's ButtonAdv (the vendor assembly is not served here): a WPF Button.
+// Stand-in for the vendor's ButtonAdv (the vendor assembly is not served here; written from this
+// project's calls only): a WPF Button.
 using System.Windows.Controls;
 
 namespace Syncfusion.Windows.Tools.Controls;

@@ -1,5 +1,5 @@
-// Stand-in for the vendor's SplitButtonAdv (the vendor assembly is not served here): a button whose
-// click drops down its ContextMenu below it.
+// Stand-in for the vendor's SplitButtonAdv (the vendor assembly is not served here; written from
+// this project's calls only): a button whose click drops down its ContextMenu below it.
 using System.Windows.Controls.Primitives;
 
 namespace Syncfusion.Windows.Tools.Controls;
