@@ -17,15 +17,15 @@ namespace Syncfusion.UI.Xaml.SmartComponents
     {
         /// <summary>
         /// Returns the model's JSON reply re-serialized from its root element. It returns an empty
-        /// string when the reply is blank, when no chat service is registered, or when starting the
-        /// request throws.
+        /// string when the reply is blank, when no chat service is registered, or when the request
+        /// throws.
         /// </summary>
         internal static async Task<string> GetAIResponseAsync(string userQuery, SfSmartDataGrid sfSmartDataGrid)
         {
-            Task<string> response = Task.FromResult(string.Empty);
+            string response;
             try
             {
-                response = GetResponseFromAIService(userQuery, sfSmartDataGrid);
+                response = await GetResponseFromAIService(userQuery, sfSmartDataGrid);
             }
             catch (Exception ex)
             {
@@ -35,18 +35,16 @@ namespace Syncfusion.UI.Xaml.SmartComponents
                 return string.Empty;
             }
 
-            // Awaiting the same task twice does not call the service a second time. The second
-            // await on line 35 reads the result that was already completed. A null, empty or
-            // whitespace-only reply ends here with an empty string, so JsonDocument.Parse never
-            // sees it.
-            if (string.IsNullOrWhiteSpace(await response))
+            // A null, empty or whitespace-only reply ends here with an empty string, so
+            // JsonDocument.Parse never sees it.
+            if (string.IsNullOrWhiteSpace(response))
             {
                 return string.Empty;
             }
             // The reply is parsed and re-emitted as raw text, so what returns is one JSON value
             // with surrounding whitespace dropped. A reply that is not valid JSON makes
             // JsonDocument.Parse throw a JsonException here, outside the try above.
-            using var jsonDocument = JsonDocument.Parse(await response);
+            using var jsonDocument = JsonDocument.Parse(response);
             string jsonResult = jsonDocument.RootElement.GetRawText();
             return jsonResult;
         }

@@ -24,6 +24,8 @@ namespace Syncfusion.UI.Xaml.SmartComponents
 
             //  Clean up <think> section
             rawResponse = Regex.Replace(rawResponse, @"<think>.*?</think>", string.Empty, RegexOptions.Singleline).Trim();
+            // Drop the end marker the prompt asks for, so it never reaches the suggestion.
+            rawResponse = rawResponse.Replace("END_INSERTION", string.Empty).Trim();
 
             //  Validate known patterns
             if (rawResponse.Length <= 5 || !rawResponse.StartsWith("OK:[", StringComparison.Ordinal))
