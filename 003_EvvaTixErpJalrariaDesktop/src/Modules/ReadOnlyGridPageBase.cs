@@ -29,7 +29,7 @@ public abstract class ReadOnlyGridPageBase : ModulePageBase
     /// must not depend on its fields.
     /// </summary>
     protected virtual Button[] LeftButtons() => Array.Empty<Button>();
-    private async Task LoadAsync()
+    protected async Task LoadAsync()
     {
         // Loader or binding failures become a status message rather than escaping the async Loaded
         // handler.

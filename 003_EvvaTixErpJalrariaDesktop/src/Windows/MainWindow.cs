@@ -115,7 +115,18 @@ public sealed class MainWindow : Window
         "sync-history" => new SyncHistoryPage(_dataService, Publish),
         "users" => new UsersPage(_dataService, Publish),
         "license-activation" => new AboutPage(),
-        // Pages of the other keys (issue 7) go here.
+        // Nothing holds a dashboard or an audit log: the title page and the sync history stand for them.
+        "dashboard" => new AboutPage(),
+        "audit-logs" => new SyncHistoryPage(_dataService, Publish),
+        "deduction-case-list" => new DeductionCaseListPage(_dataService, Publish),
+        "case-transfer" => new CaseTransferPage(_dataService, Publish),
+        "employee-deduction-report" => new ReportPage(_dataService, Publish, "PersonelKesintiDosyalari", () => _dataService.GetPersonnelTrackingCasesAsync(false)),
+        "payment-list-report" => new PeriodReportPage(_dataService, Publish, "OdemeListesi", _dataService.GetOdemeListesiAsync),
+        "deduction-control-report" => new PeriodReportPage(_dataService, Publish, "KesintiKontrolRaporu", _dataService.GetErpComparisonReportAsync),
+        "erp-comparison-report" => new PeriodReportPage(_dataService, Publish, "ErpKarsilastirmaRaporu", _dataService.GetErpComparisonReportAsync),
+        "employees" => new ReportPage(_dataService, Publish, "Personeller", _dataService.GetEmployeesAsync),
+        "enforcement-office-bank-accounts" => new EnforcementOfficeBanksPage(_dataService, Publish),
+        "application-settings" => new ApplicationSettingsPage(Publish),
         _ => null,
     };
 }
