@@ -1,6 +1,4 @@
-using System.Runtime.CompilerServices;
 using System.Windows;
 
 // The default styles of the controls are in Themes/Generic.xaml of this assembly.
 [assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
-[assembly: InternalsVisibleTo("EvvaTix.Erp.Jalraria.Tests")]
