@@ -67,6 +67,7 @@ namespace Syncfusion.UI.Xaml.SmartComponents
         {
             // The request is shown at once, so the reply always follows it.
             e.Handled = true;
+            if (e.InputMessage == null) return;
             messages.Add(e.InputMessage);
             var request = new AssistViewRequestEventArgs { Prompt = (e.InputMessage as ITextMessage)?.Text };
             AssistViewRequest?.Invoke(this, request);
