@@ -1,8 +1,5 @@
-using System.Data;
-using System.Linq.Expressions;
 using Microsoft.Extensions.AI;
 using Syncfusion.Data;
-using Syncfusion.Data.Extensions;
 using Syncfusion.UI.Xaml.SmartComponents;
 
 namespace EvvaTix.Erp.Jalraria.Tests.SmartComponents;
@@ -39,32 +36,15 @@ public class SmartComponentsTests
         Assert.Empty(AIResponseParser.ParseHighlightPredicates(Reply));
     }
 
-    [Fact]
-    public void Parsed_rules_filter_data_rows_by_the_cell_type()
-    {
-        var table = new DataTable();
-        table.Columns.Add("Country", typeof(string));
-        table.Columns.Add("Total", typeof(decimal));
-        table.Rows.Add("Germany", 10m);
-        table.Rows.Add("germany", 8.5m);
-        table.Rows.Add(DBNull.Value, 100m);
-
-        bool Passes(FilterPredicate rule, string column, DataRowView row)
-        {
-            var record = Expression.Parameter(typeof(DataRowView), "x");
-            var body = Array.Empty<DataRowView>().AsQueryable().Predicate(record, column, rule.FilterValue, rule.FilterType,
-                rule.FilterBehavior, rule.IsCaseSensitive, typeof(DataRowView));
-            return Expression.Lambda<Func<DataRowView, bool>>(body, record).Compile()(row);
-        }
-
-        var filters = AIResponseParser.ParseFilterPredicates(Reply);
-        var rows = table.DefaultView.Cast<DataRowView>().ToList();
-        // Strongly typed: 10 > 9 as numbers (as text "10" < "9").
-        Assert.Equal(new[] { true, false, true }, rows.Select(r => Passes(filters[1].FilterPredicate, "Total", r)));
-        Assert.Equal(new[] { true, true, false }, rows.Select(r => Passes(filters[0].FilterPredicate, "Country", r)));
-        var notNull = AIResponseParser.ParseRowHighlightPredicates(Reply)[1].HighlightFilterPredicate;
-        Assert.Equal(new[] { true, true, false }, rows.Select(r => Passes(notNull, "Country", r)));
-    }
+    [Theory]
+    [InlineData(10, "9", FilterType.GreaterThan, true)]          // converted to the cell's type: numbers, not text
+    [InlineData("Germany", "germany", FilterType.Equals, true)]  // text ignores case unless asked
+    [InlineData("Germany", "man", FilterType.Contains, true)]
+    [InlineData(null, "x", FilterType.NotEquals, true)]          // a null side allows only (Not)Equals
+    [InlineData(null, "x", FilterType.LessThan, false)]
+    [InlineData(5, "abc", FilterType.GreaterThan, false)]        // unconvertible value: only Equals may pass
+    public void Rule_comparison_follows_the_cell_type(object? cell, object rule, FilterType op, bool expected)
+        => Assert.Equal(expected, FallbackCompare.CompareObjects(cell!, rule, op, false, System.Globalization.CultureInfo.InvariantCulture));
 
     private sealed class FixedReply(string reply) : IChatInferenceService
     {
