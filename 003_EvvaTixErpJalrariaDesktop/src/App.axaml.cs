@@ -35,6 +35,8 @@ public partial class App : System.Windows.Application
     /// </summary>
     protected override async void OnStartup(StartupEventArgs e)
     {
+        // Runs Velopack's install/update hooks and sets the locator UpdateManager needs below.
+        VelopackApp.Build().Run();
         base.OnStartup(e);
 
         // Keeps the process alive while the setup, licence and login dialogs open and close before
