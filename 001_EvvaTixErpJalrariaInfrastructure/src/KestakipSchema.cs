@@ -32,7 +32,7 @@ public static partial class KestakipDatabaseProvisioner
             ("SicilNo", "text:50"), ("AdSoyad", "text:200"), ("Sıra", "text:20"), ("ToplamTutar", "money"), ("Yil", "text:4"),
             ("Ay", "text:2"), ("CreateDate", "date")]),
         ("ATA_T_HESAPHAREKET_KESTAKIP", [("ID", "id"), ("Baslik_ID", "int"), ("SicilNo", "text:50"), ("KazancTip", "text:50"),
-            ("KesintiTip", "text:50"), ("KesintiTutar", "money")]),
+            ("KesintiTip", "text:100"), ("KesintiTutar", "money")]),
         ("ATA_T_SYNC_HISTORY_JALRARIA", [("ID", "id"), ("TriggeredBy", "text:150"), ("StartedAt", "date"), ("FinishedAt", "date"),
             ("Status", "text:50"), ("Message", "text:1000"), ("AffectedCount", "int")]),
         ("USERTABLE", [("ID", "id"), ("UsersName", "text:100"), ("UserPassword", "text:100"), ("YetkiDosyIslemleri", "bit"),
