@@ -499,14 +499,11 @@ namespace Syncfusion.UI.Xaml.Markdown
 
                     if (textRange.TextFormat.Italic)
                         run.FontStyle = FontStyles.Italic;
-
-                    paragraph.Inlines.Add(run);
                 }
 
                 if (textRange.TextFormat.StrikeThrough)
                 {
                     run.TextDecorations = System.Windows.TextDecorations.Strikethrough;
-                    paragraph.Inlines.Add(run);
                 }
 
                 if (textRange.TextFormat.SubSuperScriptType == MdSubSuperScript.Superscript)
@@ -514,14 +511,12 @@ namespace Syncfusion.UI.Xaml.Markdown
                     run.BaselineAlignment = System.Windows.BaselineAlignment.Superscript;
                     // The size is fixed at 10 regardless of the surrounding text size.
                     run.FontSize = 10;
-                    paragraph.Inlines.Add(run);
                 }
 
                 if (textRange.TextFormat.SubSuperScriptType == MdSubSuperScript.Subscript)
                 {
                     run.BaselineAlignment = BaselineAlignment.Subscript;
                     run.FontSize = 10;
-                    paragraph.Inlines.Add(run);
                 }
 
                 if (textRange.TextFormat.CodeSpan)

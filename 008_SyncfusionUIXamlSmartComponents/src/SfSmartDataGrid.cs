@@ -41,7 +41,10 @@ namespace Syncfusion.UI.Xaml.SmartComponents
             var assistView = _assistViewLayout.AssistView;
             assistView.CurrentUser = new Author { Name = "User" };
             assistView.Messages = messages;
+            assistView.TypingIndicator = new TypingIndicator { Author = assistant };
             assistView.PromptRequest += OnPromptRequest;
+            // Rows are the records only: the highlight converters cannot read WPF's new-item row.
+            CanUserAddRows = false;
         }
 
         /// <summary>
