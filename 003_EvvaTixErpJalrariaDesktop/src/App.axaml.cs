@@ -303,6 +303,9 @@ public partial class App : System.Windows.Application
 
         services.AddSingleton(settingsStore);
 
+        // The source names from the settings page; blank ones are the ERP type's defaults.
+        var sources = settings.GetErpSourceNames();
+
         // Netsis, Logo and LogoJHROnPremise connect to SQL using SqlErp. LogoBulutErp, LogoJHR and
         // Dia use the WebServiceErp fields. Any other ErpType falls back to a Netsis connector.
         IErpConnector connector = settings.ErpType switch
@@ -310,40 +313,47 @@ public partial class App : System.Windows.Application
             ErpType.Netsis => new NetsisErpConnector(
                 KestakipDatabaseProvisioner.BuildErpConnectionString(settings.SqlErp.ServerName, settings.SqlErp.Port,
                     settings.SqlErp.DatabaseName, settings.SqlErp.UserName, settings.SqlErp.Password,
-                    settings.SqlErp.UseIntegratedSecurity, settings.SqlErp.TrustServerCertificate, settings.SqlErp.Encrypt)),
+                    settings.SqlErp.UseIntegratedSecurity, settings.SqlErp.TrustServerCertificate, settings.SqlErp.Encrypt),
+                sources),
             ErpType.Logo => new LogoErpConnector(
                 KestakipDatabaseProvisioner.BuildErpConnectionString(settings.SqlErp.ServerName, settings.SqlErp.Port,
                     settings.SqlErp.DatabaseName, settings.SqlErp.UserName, settings.SqlErp.Password,
-                    settings.SqlErp.UseIntegratedSecurity, settings.SqlErp.TrustServerCertificate, settings.SqlErp.Encrypt)),
+                    settings.SqlErp.UseIntegratedSecurity, settings.SqlErp.TrustServerCertificate, settings.SqlErp.Encrypt),
+                sources),
             ErpType.LogoJHROnPremise => new LogoJHROnPremiseErpConnector(
                 KestakipDatabaseProvisioner.BuildErpConnectionString(settings.SqlErp.ServerName, settings.SqlErp.Port,
                     settings.SqlErp.DatabaseName, settings.SqlErp.UserName, settings.SqlErp.Password,
-                    settings.SqlErp.UseIntegratedSecurity, settings.SqlErp.TrustServerCertificate, settings.SqlErp.Encrypt)),
+                    settings.SqlErp.UseIntegratedSecurity, settings.SqlErp.TrustServerCertificate, settings.SqlErp.Encrypt),
+                sources),
             ErpType.LogoBulutErp => new LogoBulutErpConnector(
                 settings.WebServiceErp.BaseUrl,
                 settings.WebServiceErp.CompanyCode,
                 settings.WebServiceErp.UserName,
                 settings.WebServiceErp.Password,
                 settings.WebServiceErp.ApiKey,
-                settings.WebServiceErp.ApiSecret),
+                settings.WebServiceErp.ApiSecret,
+                sources),
             ErpType.LogoJHR => new LogoJHRConnector(
                 settings.WebServiceErp.BaseUrl,
                 settings.WebServiceErp.CompanyCode,
                 settings.WebServiceErp.UserName,
                 settings.WebServiceErp.Password,
                 settings.WebServiceErp.ApiKey,
-                settings.WebServiceErp.ApiSecret),
+                settings.WebServiceErp.ApiSecret,
+                sources),
             ErpType.Dia => new DiaErpConnector(
                 settings.WebServiceErp.BaseUrl,
                 settings.WebServiceErp.CompanyCode,
                 settings.WebServiceErp.UserName,
                 settings.WebServiceErp.Password,
                 settings.WebServiceErp.ApiKey,
-                settings.WebServiceErp.ApiSecret),
+                settings.WebServiceErp.ApiSecret,
+                sources),
             _ => new NetsisErpConnector(
                 KestakipDatabaseProvisioner.BuildErpConnectionString(settings.SqlErp.ServerName, settings.SqlErp.Port,
                     settings.SqlErp.DatabaseName, settings.SqlErp.UserName, settings.SqlErp.Password,
-                    settings.SqlErp.UseIntegratedSecurity, settings.SqlErp.TrustServerCertificate, settings.SqlErp.Encrypt)),
+                    settings.SqlErp.UseIntegratedSecurity, settings.SqlErp.TrustServerCertificate, settings.SqlErp.Encrypt),
+                sources),
         };
 
         services.AddSingleton(connector);

@@ -29,11 +29,20 @@ public sealed class ApplicationSettings
     public SqlErpSettings SqlErp { get; set; } = new();
     public WebServiceErpSettings WebServiceErp { get; set; } = new();
 
-    // ERP kaynak isimleri (ayarlar sayfası; bağlayıcılar ERP tipinin varsayılan isimlerini okur)
+    // ERP kaynak isimleri (ayarlar sayfası; boş olan, ERP tipinin varsayılan ismidir)
     public string PayrollEarningsViewName { get; set; } = string.Empty;
     public string PayrollInfoViewName { get; set; } = string.Empty;
     public string PayrollMonthlyTableName { get; set; } = string.Empty;
     public string PayrollDefinitionTableName { get; set; } = string.Empty;
+
+    /// <summary>The source names the ERP connector reads, in GetDefaultSourceNames order; a blank one is the ERP type's default.</summary>
+    public (string Employees, string EmployeeDetails, string AttendanceSummaries, string EarningDeductions) GetErpSourceNames()
+    {
+        var d = ErpType.GetDefaultSourceNames();
+        static string Or(string value, string fallback) => string.IsNullOrWhiteSpace(value) ? fallback : value;
+        return (Or(PayrollEarningsViewName, d.Employees), Or(PayrollInfoViewName, d.EmployeeDetails),
+            Or(PayrollMonthlyTableName, d.AttendanceSummaries), Or(PayrollDefinitionTableName, d.EarningDeductions));
+    }
 
     // Hesaplama ve doküman ayarları
     /// <summary>When true, the ERP's TIP=2 extra payments count toward the earnings that deductions come from.</summary>

@@ -141,6 +141,9 @@ public sealed class SetupWizardWindow : Window
         s.ServerName = _server.Text.Trim(); s.KestakipPort = _port.Text.Trim(); s.KestakipDatabaseName = _database.Text.Trim();
         s.UseIntegratedSecurity = _integrated.IsChecked == true; s.SqlUserName = _user.Text.Trim(); s.SqlPassword = _password.Password;
         s.TrustServerCertificate = _trust.IsChecked == true; s.Encrypt = _encrypt.IsChecked == true;
+        // Another ERP type reads other sources: its default names replace the old ones.
+        if (s.ErpType != SelectedErpType || string.IsNullOrWhiteSpace(s.PayrollEarningsViewName))
+            (s.PayrollEarningsViewName, s.PayrollInfoViewName, s.PayrollMonthlyTableName, s.PayrollDefinitionTableName) = SelectedErpType.GetDefaultSourceNames();
         s.ErpType = SelectedErpType;
         s.SqlErp.ServerName = _erpServer.Text.Trim(); s.SqlErp.Port = _erpPort.Text.Trim(); s.SqlErp.DatabaseName = _erpDatabase.Text.Trim();
         s.SqlErp.UseIntegratedSecurity = _erpIntegrated.IsChecked == true; s.SqlErp.UserName = _erpUser.Text.Trim(); s.SqlErp.Password = _erpPassword.Password;

@@ -18,10 +18,11 @@ public abstract class SqlErpConnectorBase : IErpConnector
 
     public abstract string ErpType { get; }
 
-    protected SqlErpConnectorBase(string connectionString, Domain.Erp.ErpType erpType)
+    /// <param name="sources">Ayarlardaki kaynak isimleri; verilmezse ERP tipinin varsayılanları.</param>
+    protected SqlErpConnectorBase(string connectionString, Domain.Erp.ErpType erpType, (string Employees, string EmployeeDetails, string AttendanceSummaries, string EarningDeductions)? sources)
     {
         _connectionString = connectionString;
-        _sources = erpType.GetDefaultSourceNames();
+        _sources = sources ?? erpType.GetDefaultSourceNames();
     }
 
     private async Task<DataTable> QueryAsync(string sql, params (string Name, string Value)[] parameters)

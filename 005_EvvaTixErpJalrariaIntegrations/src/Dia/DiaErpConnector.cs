@@ -12,12 +12,15 @@ public sealed class DiaErpConnector : WebServiceErpConnectorBase
 {
     public override string ErpType => "Dia";
 
-    private static readonly (string Employees, string EmployeeDetails, string AttendanceSummaries, string EarningDeductions) Sources
-        = Domain.Erp.ErpType.Dia.GetDefaultSourceNames();
+    private readonly (string Employees, string EmployeeDetails, string AttendanceSummaries, string EarningDeductions) Sources;
 
+    /// <param name="sources">Ayarlardaki servis isimleri; verilmezse ERP tipinin varsayılanları.</param>
     public DiaErpConnector(string baseUrl, string companyCode, string userName, string password,
-        string apiKey = "", string apiSecret = "")
-        : base(baseUrl, companyCode, userName, password, apiKey, apiSecret) { }
+        string apiKey = "", string apiSecret = "", (string Employees, string EmployeeDetails, string AttendanceSummaries, string EarningDeductions)? sources = null)
+        : base(baseUrl, companyCode, userName, password, apiKey, apiSecret)
+    {
+        Sources = sources ?? Domain.Erp.ErpType.Dia.GetDefaultSourceNames();
+    }
 
     /// <summary>
     /// With no token URL, requests are authenticated only by the X-Api-Key header, and only when

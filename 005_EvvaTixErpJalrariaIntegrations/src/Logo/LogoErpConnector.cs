@@ -9,6 +9,7 @@ public sealed class LogoErpConnector : SqlErpConnectorBase
 {
     public override string ErpType => "Logo";
 
-    public LogoErpConnector(string connectionString)
-        : base(connectionString, Domain.Erp.ErpType.Logo) { }
+    public LogoErpConnector(string connectionString,
+        (string Employees, string EmployeeDetails, string AttendanceSummaries, string EarningDeductions)? sources = null)
+        : base(connectionString, Domain.Erp.ErpType.Logo, sources) { }
 }

@@ -16,12 +16,15 @@ public sealed class LogoBulutErpConnector : WebServiceErpConnectorBase
 {
     public override string ErpType => "LogoBulutErp";
 
-    private static readonly (string Employees, string EmployeeDetails, string AttendanceSummaries, string EarningDeductions) Sources
-        = Domain.Erp.ErpType.LogoBulutErp.GetDefaultSourceNames();
+    private readonly (string Employees, string EmployeeDetails, string AttendanceSummaries, string EarningDeductions) Sources;
 
+    /// <param name="sources">Ayarlardaki servis isimleri; verilmezse ERP tipinin varsayılanları.</param>
     public LogoBulutErpConnector(string baseUrl, string companyCode, string userName, string password,
-        string apiKey = "", string apiSecret = "")
-        : base(baseUrl, companyCode, userName, password, apiKey, apiSecret) { }
+        string apiKey = "", string apiSecret = "", (string Employees, string EmployeeDetails, string AttendanceSummaries, string EarningDeductions)? sources = null)
+        : base(baseUrl, companyCode, userName, password, apiKey, apiSecret)
+    {
+        Sources = sources ?? Domain.Erp.ErpType.LogoBulutErp.GetDefaultSourceNames();
+    }
 
     /// <summary>
     /// Logo Bulut ERP token endpoint: {BaseUrl}/auth/token

@@ -12,12 +12,15 @@ public sealed class LogoJHRConnector : WebServiceErpConnectorBase
 {
     public override string ErpType => "LogoJHR";
 
-    private static readonly (string Employees, string EmployeeDetails, string AttendanceSummaries, string EarningDeductions) Sources
-        = Domain.Erp.ErpType.LogoJHR.GetDefaultSourceNames();
+    private readonly (string Employees, string EmployeeDetails, string AttendanceSummaries, string EarningDeductions) Sources;
 
+    /// <param name="sources">Ayarlardaki servis isimleri; verilmezse ERP tipinin varsayılanları.</param>
     public LogoJHRConnector(string baseUrl, string companyCode, string userName, string password,
-        string apiKey = "", string apiSecret = "")
-        : base(baseUrl, companyCode, userName, password, apiKey, apiSecret) { }
+        string apiKey = "", string apiSecret = "", (string Employees, string EmployeeDetails, string AttendanceSummaries, string EarningDeductions)? sources = null)
+        : base(baseUrl, companyCode, userName, password, apiKey, apiSecret)
+    {
+        Sources = sources ?? Domain.Erp.ErpType.LogoJHR.GetDefaultSourceNames();
+    }
 
     public override async Task<DataTable> GetPersonelListesiAsync()
         => PersonelColumns.AddAdSoyad(await GetTableAsync(Sources.Employees));

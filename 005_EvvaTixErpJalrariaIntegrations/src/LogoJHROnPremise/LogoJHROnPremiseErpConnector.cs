@@ -9,6 +9,7 @@ public sealed class LogoJHROnPremiseErpConnector : SqlErpConnectorBase
 {
     public override string ErpType => "LogoJHROnPremise";
 
-    public LogoJHROnPremiseErpConnector(string connectionString)
-        : base(connectionString, Domain.Erp.ErpType.LogoJHROnPremise) { }
+    public LogoJHROnPremiseErpConnector(string connectionString,
+        (string Employees, string EmployeeDetails, string AttendanceSummaries, string EarningDeductions)? sources = null)
+        : base(connectionString, Domain.Erp.ErpType.LogoJHROnPremise, sources) { }
 }

@@ -9,6 +9,7 @@ public sealed class NetsisErpConnector : SqlErpConnectorBase
 {
     public override string ErpType => "Netsis";
 
-    public NetsisErpConnector(string connectionString)
-        : base(connectionString, Domain.Erp.ErpType.Netsis) { }
+    public NetsisErpConnector(string connectionString,
+        (string Employees, string EmployeeDetails, string AttendanceSummaries, string EarningDeductions)? sources = null)
+        : base(connectionString, Domain.Erp.ErpType.Netsis, sources) { }
 }
