@@ -1,12 +1,15 @@
 using System.Data;
 using System.Net.Http.Headers;
 using System.Text.Json;
+using EvvaTix.Erp.Jalraria.Domain.Erp;
 
 namespace EvvaTix.Erp.Jalraria.Integrations.Abstractions;
 
 /// <summary>
-/// REST API tabanlı ERP'ler (Logo Bulut ERP, Dia) için soyut temel sınıf.
-/// Her connector bu sınıfı extend edip ilgili endpoint'leri implement eder.
+/// REST API tabanlı ERP'ler (Logo Bulut ERP, Logo J-HR, Dia) için soyut temel sınıf.
+/// Her connector bu sınıfı extend edip ERP tipini (ve gerekiyorsa token alımını) verir; her sorgu,
+/// ERP tipinin servis isimlerinden (<see cref="ErpTypeExtensions.GetDefaultSourceNames"/> ya da
+/// ayarlar) birine tek GET isteğidir. Farklı bir endpoint'i olan connector metodu override eder.
 /// 
 /// Sorgu yapısı:
 ///   {BaseUrl}/{relativeUrl} → GET isteği
@@ -26,7 +29,18 @@ public abstract class WebServiceErpConnectorBase : IErpConnector
     protected string? _cachedToken;
     protected DateTime _tokenExpiry = DateTime.MinValue;
 
+    /// <summary>Servis isimleri: personel listesi, personel bilgisi, puantaj, kazanç/kesinti tanımları.</summary>
+    protected readonly (string Employees, string EmployeeDetails, string AttendanceSummaries, string EarningDeductions) Sources;
+
     public abstract string ErpType { get; }
+
+    /// <param name="sources">Ayarlardaki servis isimleri; verilmezse ERP tipinin varsayılanları.</param>
+    protected WebServiceErpConnectorBase(Domain.Erp.ErpType erpType, (string Employees, string EmployeeDetails, string AttendanceSummaries, string EarningDeductions)? sources,
+        string baseUrl, string companyCode, string userName, string password, string apiKey, string apiSecret)
+        : this(baseUrl, companyCode, userName, password, apiKey, apiSecret)
+    {
+        Sources = sources ?? erpType.GetDefaultSourceNames();
+    }
 
     protected WebServiceErpConnectorBase(string baseUrl, string companyCode, string userName, string password,
         string apiKey = "", string apiSecret = "")
@@ -152,12 +166,23 @@ public abstract class WebServiceErpConnectorBase : IErpConnector
         return table;
     }
 
-    // ── IErpConnector Abstract Method Signatures ──────────────────────────
+    // ── IErpConnector: her metot, servisine argümanları sorgu dizesinde giden tek GET isteği ──
 
-    public abstract Task<DataTable> GetPersonelListesiAsync();
-    public abstract Task<DataTable> GetPersonelBilgiAsync(string tc);
-    public abstract Task<DataTable> GetPuantajNetAsync(string tc, string yil, string ay);
-    public abstract Task<DataTable> GetKykTanimAsync();
-    public abstract Task<DataTable> GetKykBrutOranAsync(string sicilNo, string yil, string ay);
-    public abstract Task<DataTable> GetPuantajKesintileriAsync(string yil, string ay);
+    public virtual async Task<DataTable> GetPersonelListesiAsync()
+        => PersonelColumns.AddAdSoyad(await GetTableAsync(Sources.Employees));
+
+    public virtual Task<DataTable> GetPersonelBilgiAsync(string tc)
+        => GetTableAsync(Sources.EmployeeDetails, ("tc", tc));
+
+    public virtual Task<DataTable> GetPuantajNetAsync(string tc, string yil, string ay)
+        => GetTableAsync(Sources.AttendanceSummaries, ("tc", tc), ("yil", yil), ("ay", ay));
+
+    public virtual Task<DataTable> GetKykTanimAsync()
+        => GetTableAsync(Sources.EarningDeductions);
+
+    public virtual Task<DataTable> GetKykBrutOranAsync(string sicilNo, string yil, string ay)
+        => GetTableAsync(Sources.AttendanceSummaries, ("sicilNo", sicilNo), ("yil", yil), ("ay", ay));
+
+    public virtual Task<DataTable> GetPuantajKesintileriAsync(string yil, string ay)
+        => GetTableAsync(Sources.AttendanceSummaries, ("yil", yil), ("ay", ay));
 }

@@ -1,6 +1,5 @@
 using System.Data;
 
-using EvvaTix.Erp.Jalraria.Domain.Erp;
 using EvvaTix.Erp.Jalraria.Integrations.Abstractions;
 
 namespace EvvaTix.Erp.Jalraria.Integrations.Dia;
@@ -12,37 +11,14 @@ public sealed class DiaErpConnector : WebServiceErpConnectorBase
 {
     public override string ErpType => "Dia";
 
-    private readonly (string Employees, string EmployeeDetails, string AttendanceSummaries, string EarningDeductions) Sources;
-
     /// <param name="sources">Ayarlardaki servis isimleri; verilmezse ERP tipinin varsayılanları.</param>
     public DiaErpConnector(string baseUrl, string companyCode, string userName, string password,
         string apiKey = "", string apiSecret = "", (string Employees, string EmployeeDetails, string AttendanceSummaries, string EarningDeductions)? sources = null)
-        : base(baseUrl, companyCode, userName, password, apiKey, apiSecret)
-    {
-        Sources = sources ?? Domain.Erp.ErpType.Dia.GetDefaultSourceNames();
-    }
+        : base(Domain.Erp.ErpType.Dia, sources, baseUrl, companyCode, userName, password, apiKey, apiSecret) { }
 
     /// <summary>
     /// With no token URL, requests are authenticated only by the X-Api-Key header, and only when
     /// ApiKey is non-blank.
     /// </summary>
     protected override string? GetTokenUrl() => null; // Dia API Key ile çalışır, OAuth yok
-
-    public override async Task<DataTable> GetPersonelListesiAsync()
-        => PersonelColumns.AddAdSoyad(await GetTableAsync(Sources.Employees));
-
-    public override Task<DataTable> GetPersonelBilgiAsync(string tc)
-        => GetTableAsync(Sources.EmployeeDetails, ("tc", tc));
-
-    public override Task<DataTable> GetPuantajNetAsync(string tc, string yil, string ay)
-        => GetTableAsync(Sources.AttendanceSummaries, ("tc", tc), ("yil", yil), ("ay", ay));
-
-    public override Task<DataTable> GetKykTanimAsync()
-        => GetTableAsync(Sources.EarningDeductions);
-
-    public override Task<DataTable> GetKykBrutOranAsync(string sicilNo, string yil, string ay)
-        => GetTableAsync(Sources.AttendanceSummaries, ("sicilNo", sicilNo), ("yil", yil), ("ay", ay));
-
-    public override Task<DataTable> GetPuantajKesintileriAsync(string yil, string ay)
-        => GetTableAsync(Sources.AttendanceSummaries, ("yil", yil), ("ay", ay));
 }
