@@ -48,8 +48,9 @@ public sealed class SetupWizardWindow : Window
         _settings = _store.Read();
         var s = _settings;
 
-        foreach (var provider in Enum.GetValues<KestakipDbProvider>()) _provider.Items.Add(provider);
-        _provider.SelectedItem = s.KestakipProvider;
+        // The program's data layer opens SQL Server only.
+        _provider.Items.Add(KestakipDbProvider.MSSQL);
+        _provider.SelectedItem = KestakipDbProvider.MSSQL;
         _server.Text = s.ServerName; _port.Text = s.KestakipPort; _database.Text = s.KestakipDatabaseName;
         _user.Text = s.SqlUserName; _password.Password = s.SqlPassword;
         _integrated.IsChecked = s.UseIntegratedSecurity; _trust.IsChecked = s.TrustServerCertificate; _encrypt.IsChecked = s.Encrypt;
