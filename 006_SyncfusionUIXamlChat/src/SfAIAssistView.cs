@@ -1164,12 +1164,12 @@ namespace Syncfusion.UI.Xaml.Chat
             // Loaded can fire again after the control is removed from and re-added to the tree, so
             // this runs each time.
             LicenseHelper.ValidateLicense(true, Syncfusion.Licensing.Platform.WPF, "");
-            // Apply StopRespondingTemplate to the ContentPresenter
-            if (stopResponsePresenter != null && StopRespondingTemplate != null)
+            // Apply StopRespondingTemplate to the stop button
+            if (stopButton != null && StopRespondingTemplate != null)
             {
                 // The template is applied again on load because the property callback can run
-                // before the template, when stopResponsePresenter is still null.
-                stopResponsePresenter.ContentTemplate = StopRespondingTemplate;
+                // before the template, when stopButton is still null.
+                stopButton.ContentTemplate = StopRespondingTemplate;
             }
             InitializeToolbarItemsIfNeeded();
         }
@@ -1360,10 +1360,10 @@ namespace Syncfusion.UI.Xaml.Chat
         //Update the StopResponding Template
         private void UpdateStopRespondingTemplate()
         {
-            if (stopResponsePresenter != null)
+            if (stopButton != null)
             {
-                // Update ContentTemplate of the ContentPresenter
-                stopResponsePresenter.ContentTemplate = StopRespondingTemplate;
+                // Update ContentTemplate of the stop button; the presenter is only shown and hidden
+                stopButton.ContentTemplate = StopRespondingTemplate;
             }
         }
 
@@ -1415,18 +1415,9 @@ namespace Syncfusion.UI.Xaml.Chat
             {
                 foreach (InputToolbarItem item in e.OldItems)
                 {
-                    // Removal matches on Index in the same way as the response toolbar: the last
-                    // match wins, and the item's own Index is used as the position if nothing
-                    // matches. This path requires the template to have been applied.
-                    int removeindex = item.Index;
-                    foreach (InputToolbarItem removeItem in inputTextBox.InputToolbarItems)
-                    {
-                        if (removeItem.Index == item.Index)
-                        {
-                            removeindex = inputTextBox.InputToolbarItems.IndexOf(removeItem);
-                        }
-                    }
-                    inputTextBox.InputToolbarItems.RemoveAt(removeindex);
+                    // The same instance is removed from the input box, once the template has
+                    // been applied.
+                    inputTextBox?.InputToolbarItems.Remove(item);
                 }
             }
         }
@@ -1440,8 +1431,10 @@ namespace Syncfusion.UI.Xaml.Chat
             if (sfchat != null && sfchat.inputTextBox != null)
             {
                 // Both IsInputToolbarVisible and InputToolbarPosition route here. Before the
-                // template is applied there is no input box, and nothing happens.
+                // template is applied there is no input box, and nothing happens. Buttons shown
+                // after load are wired here.
                 sfchat.inputTextBox.UpdateToolbarAlignment();
+                sfchat.inputTextBox.WireUpInputToolbarItemEventHandlers();
             }
         }
 
