@@ -61,7 +61,14 @@ namespace Syncfusion.UI.Xaml.SmartComponents
                 Message = Text(element, "message"),
                 HighlightColor = Text(element, "HighlightColor") ?? Text(element, "color"),
                 FilterPredicate = ReadPredicate(Property(element, "FilterPredicate")),
-                HighlightFilterPredicate = ReadPredicate(Property(element, "HighlightFilterPredicate")),
+                // The prompt's styling fields (filterCondition, filterValue) stand in for a missing HighlightFilterPredicate.
+                HighlightFilterPredicate = ReadPredicate(Property(element, "HighlightFilterPredicate"))
+                    ?? (Property(element, "filterCondition") is null ? null : new FilterPredicate
+                    {
+                        FilterType = Enum<FilterType>(element, "filterCondition", FilterType.Equals),
+                        FilterValue = Value(Property(element, "filterValue")),
+                        PredicateType = PredicateType.AndAlso,
+                    }),
             };
             if (Property(element, "steps") is { ValueKind: JsonValueKind.Array } steps)
                 action.Steps.AddRange(steps.EnumerateArray().Where(s => s.ValueKind == JsonValueKind.Object).Select(ReadAction));

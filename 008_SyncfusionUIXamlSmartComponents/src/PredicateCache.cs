@@ -26,7 +26,7 @@ namespace Syncfusion.UI.Xaml.SmartComponents
         {
             // A null filter value is written as "?", so a null value and the literal text "?"
             // produce the same key and share one compiled check.
-            var rulesKey = string.Join("|", rules.Select(r => $"{(int)r.FilterMode}:{(int)r.FilterType}:{r.FilterValue ?? "?"}:{r.IsCaseSensitive}:{(int)r.PredicateType}"));
+            var rulesKey = string.Join("|", rules.Select(r => $"{(int)r.FilterMode}:{(int)r.FilterType}:{(int)r.FilterBehavior}:{r.FilterValue ?? "?"}:{r.IsCaseSensitive}:{(int)r.PredicateType}"));
             return $"{elementType.FullName}::{mappingName}::{rulesKey}";
         }
     }

@@ -2,6 +2,7 @@
 // parsing is Markdig's; this only flattens Markdig's tree into the model in MarkdownModel.cs.
 using System.IO;
 using System.Net.Http;
+using System.Windows.Media.Imaging;
 using Markdig;
 using Markdig.Extensions.Tables;
 using Markdig.Extensions.TaskLists;
@@ -177,7 +178,8 @@ public class MarkdownDocument
             _ => string.Empty
         }));
 
-    // An http(s) address is downloaded, anything else is read as a file path; null when neither works.
+    // An http(s) address is downloaded, anything else is read as a file path; null when neither works
+    // or when WPF cannot decode the bytes (an SVG, an HTML error page).
     private static byte[]? LoadImage(string? url)
     {
         if (string.IsNullOrEmpty(url))
@@ -186,12 +188,20 @@ public class MarkdownDocument
         {
             if (Uri.TryCreate(url, UriKind.Absolute, out Uri? uri) &&
                 (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps))
-                return Http.GetByteArrayAsync(uri).GetAwaiter().GetResult();
-            return File.Exists(url) ? File.ReadAllBytes(url) : null;
+                return Decodable(Http.GetByteArrayAsync(uri).GetAwaiter().GetResult());
+            return File.Exists(url) ? Decodable(File.ReadAllBytes(url)) : null;
         }
-        catch (Exception e) when (e is HttpRequestException or TaskCanceledException or IOException or UnauthorizedAccessException)
+        catch (Exception e) when (e is HttpRequestException or TaskCanceledException or IOException or UnauthorizedAccessException
+            or NotSupportedException or FileFormatException or ArgumentException)
         {
             return null;
         }
+    }
+
+    // Throws when WPF has no decoder for the bytes or they are not a valid image.
+    private static byte[] Decodable(byte[] bytes)
+    {
+        BitmapDecoder.Create(new MemoryStream(bytes), BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
+        return bytes;
     }
 }

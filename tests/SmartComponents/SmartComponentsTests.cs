@@ -1,5 +1,6 @@
 using Microsoft.Extensions.AI;
 using Syncfusion.Data;
+using Syncfusion.Data.Extensions;
 using Syncfusion.UI.Xaml.SmartComponents;
 
 namespace EvvaTix.Erp.Jalraria.Tests.SmartComponents;
@@ -34,6 +35,33 @@ public class SmartComponentsTests
         Assert.Equal("LightPink", rows[0].HighlightColor);
         Assert.Equal(PredicateType.OrElse, rows[1].HighlightFilterPredicate.PredicateType);
         Assert.Empty(AIResponseParser.ParseHighlightPredicates(Reply));
+    }
+
+    [Fact]
+    public void Highlight_step_in_the_prompts_styling_fields_gives_a_rule()
+    {
+        var cell = Assert.Single(AIResponseParser.ParseHighlightPredicates(
+            """{ "action": "highlightCell", "columnName": "Total", "filterCondition": "GreaterThan", "filterValue": 100 }"""));
+        Assert.Equal(FilterType.GreaterThan, cell.HighlightFilterPredicate.FilterType);
+        Assert.Equal(100L, cell.HighlightFilterPredicate.FilterValue);
+    }
+
+    private sealed record Line(decimal Total);
+
+    [Fact]
+    public void Rules_differing_only_in_typing_get_their_own_compiled_check()
+    {
+        // As the highlight converters do: the compiled check is taken from the cache by the rules' key.
+        bool Matches(FilterBehavior behavior)
+        {
+            var rule = new FilterPredicate { FilterType = FilterType.Equals, FilterValue = "999.50", FilterBehavior = behavior };
+            var x = System.Linq.Expressions.Expression.Parameter(typeof(Line), "x");
+            var check = PredicateCache.GetOrAdd(PredicateCache.MakeKey(typeof(Line), "Total", [rule]), () => System.Linq.Expressions.Expression.Lambda(
+                Array.Empty<Line>().AsQueryable().Predicate(x, "Total", rule.FilterValue, rule.FilterType, rule.FilterBehavior, false, typeof(Line)), x).Compile());
+            return (bool)check.DynamicInvoke(new Line(999.5m))!;
+        }
+        Assert.True(Matches(FilterBehavior.StronglyTyped));
+        Assert.False(Matches(FilterBehavior.StringTyped));
     }
 
     [Theory]
