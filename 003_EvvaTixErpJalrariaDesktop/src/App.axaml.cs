@@ -364,12 +364,15 @@ public partial class App : System.Windows.Application
         return services.BuildServiceProvider();
     }
 
-    private void OnDispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
+    private async void OnDispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
     {
-        // Marking the exception handled keeps the dispatcher and the app running. The report
-        // dialog is started without awaiting it.
+        // Marking the exception handled keeps the dispatcher and the app running. Before the main
+        // window is shown the error has stopped startup, and with explicit shutdown nothing else
+        // would end the process, so it ends once the report dialog is done.
         e.Handled = true;
-        _ = HandleUnhandledExceptionAsync(e.Exception);
+        var startupFailed = MainWindow == _ownerWindow;
+        await HandleUnhandledExceptionAsync(e.Exception);
+        if (startupFailed) Shutdown(1);
     }
 
     private void OnDomainUnhandledException(object sender, System.UnhandledExceptionEventArgs e)

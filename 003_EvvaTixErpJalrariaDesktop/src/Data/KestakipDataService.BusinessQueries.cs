@@ -112,6 +112,23 @@ public sealed partial class KestakipDataService
             }
         }
 
+        if (includeAllEmployees)
+        {
+            // Employees with no case follow as rows of their own, with only TC, ADI and SOYADI;
+            // the columns read with the schema are loosened so those rows can leave the rest empty.
+            var withCases = cases.Rows.Cast<DataRow>().Select(r => r["TC"]?.ToString() ?? string.Empty).ToHashSet(StringComparer.OrdinalIgnoreCase);
+            foreach (DataColumn column in cases.Columns) { column.AllowDBNull = true; column.AutoIncrement = false; column.ReadOnly = false; }
+            foreach (var (tc, fullName) in personelMap.Where(p => !withCases.Contains(p.Key)))
+            {
+                var parts = fullName.Split(' ', 2);
+                var row = cases.NewRow();
+                row["TC"]     = tc;
+                row["ADI"]    = parts[0];
+                row["SOYADI"] = parts.Length > 1 ? parts[1] : string.Empty;
+                cases.Rows.Add(row);
+            }
+        }
+
         return cases;
     }
 

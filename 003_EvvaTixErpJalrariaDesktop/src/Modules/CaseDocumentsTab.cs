@@ -126,7 +126,7 @@ public sealed class CaseDocumentsTab : UserControl
         {
             if (row["ID"] == DBNull.Value)
             {
-                await _dataService.SaveCaseDocumentAsync(
+                row["ID"] = await _dataService.SaveCaseDocumentAsync(
                     caseId,
                     _documentType,
                     row["Tarih"] == DBNull.Value ? null : Convert.ToDateTime(row["Tarih"], CultureInfo.CurrentCulture),

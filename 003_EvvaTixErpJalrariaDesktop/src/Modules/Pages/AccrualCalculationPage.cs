@@ -26,7 +26,8 @@ public sealed class AccrualCalculationPage : ModulePageBase
     private readonly TextBlock                   _overlayMessage;
     /// <summary>
     /// Holds the last calculation result. KaydetAsync refuses to run while this is empty, and it is
-    /// cleared after a successful save so the same list cannot be saved twice.
+    /// cleared after a successful save so the same list cannot be saved twice, and when another
+    /// period is picked so it cannot be saved under a month it was not calculated for.
     /// </summary>
     private List<AccrualBaslik>                  _hesaplananListe = new();
 
@@ -42,6 +43,7 @@ public sealed class AccrualCalculationPage : ModulePageBase
         _overlayGrid    = new Grid();
         _overlayMessage = new TextBlock();
         SeedPeriods();
+        _periodBox.SelectionChanged += (_, _) => _hesaplananListe = new List<AccrualBaslik>();
 
         _singleBox.Checked += async (_, _) =>
         {
@@ -224,8 +226,8 @@ public sealed class AccrualCalculationPage : ModulePageBase
     {
         try
         {
-            // If this check fails it reports false, so a database error here skips the prompt and
-            // the delete and goes straight to calculation.
+            // If this check fails, the error ends the calculation before anything is deleted or
+            // calculated.
             if (await DonemHesaplamaVarMiAsync())
             {
                 var yanit = MessageBox.Show(
@@ -281,8 +283,8 @@ public sealed class AccrualCalculationPage : ModulePageBase
             ShowOverlay("Dönem kapatılıyor...\n" + SelectedYil + "/" + SelectedAy);
             PublishMessage("Dönem kapatılıyor...");
 
-            // Saves the list from the last Hesapla, using the period selected now. If the user
-            // changed the period after calculating, these two can differ.
+            // Saves the list from the last Hesapla; picking another period since then has cleared
+            // it, so the period selected now is the one it was calculated for.
             var periodId = await _accrualService.SavePeriodAsync(SelectedYil, SelectedAy, _hesaplananListe);
 
             // Cleared only after a successful save; on an exception the list is kept so the user
@@ -330,24 +332,20 @@ public sealed class AccrualCalculationPage : ModulePageBase
 
     private async Task<bool> DonemHesaplamaVarMiAsync()
     {
-        try
+        // try_cast compares year and month as numbers, so "5" and "05" match; values that
+        // cannot be cast give NULL and never match.
+        const string sql = """
+            select top 1 ID
+            from dbo.ATA_T_HESAPDONEMHAKEDIS_KESTAKIP
+            where try_cast(YIL as int) = try_cast(@yil as int)
+              and try_cast(AY  as int) = try_cast(@ay  as int)
+            """;
+        var dt = await DataService.QueryAsync(sql, new Dictionary<string, object?>
         {
-            // try_cast compares year and month as numbers, so "5" and "05" match; values that
-            // cannot be cast give NULL and never match.
-            const string sql = """
-                select top 1 ID
-                from dbo.ATA_T_HESAPDONEMHAKEDIS_KESTAKIP
-                where try_cast(YIL as int) = try_cast(@yil as int)
-                  and try_cast(AY  as int) = try_cast(@ay  as int)
-                """;
-            var dt = await DataService.QueryAsync(sql, new Dictionary<string, object?>
-            {
-                ["@yil"] = SelectedYil,
-                ["@ay"]  = SelectedAy
-            });
-            return dt.Rows.Count > 0;
-        }
-        catch { return false; }
+            ["@yil"] = SelectedYil,
+            ["@ay"]  = SelectedAy
+        });
+        return dt.Rows.Count > 0;
     }
 
     /// <summary>

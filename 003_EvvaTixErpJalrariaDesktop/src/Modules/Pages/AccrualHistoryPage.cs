@@ -42,14 +42,14 @@ public sealed class AccrualHistoryPage : ModulePageBase
         Loaded += async (_, _) => await LoadAsync();
     }
 
-    /// <summary>
-    /// Not wrapped in try; an exception here is not turned into a status message as the other
-    /// handlers do.
-    /// </summary>
     private async Task LoadAsync()
     {
-        BindGrid(_grid, await DataService.GetAccrualHistoryAsync(), _searchBox);
-        PublishMessage("Hakediş geçmişleri yüklendi.");
+        try
+        {
+            BindGrid(_grid, await DataService.GetAccrualHistoryAsync(), _searchBox);
+            PublishMessage("Hakediş geçmişleri yüklendi.");
+        }
+        catch (Exception ex) { PublishMessage("Hakediş geçmişi hatası: " + ex.Message); }
     }
 
     private async Task PaymentExportAsync()
@@ -183,9 +183,12 @@ public sealed class AccrualHistoryPage : ModulePageBase
             }
         }
 
-        // Not wrapped in try; a failed delete propagates out of the async click handler.
-        await DataService.DeleteAccrualPeriodAsync(accrualPeriodId, yil, ay);
-        await LoadAsync();
-        PublishMessage("Hakediş dönemi hesaplama dahil silindi.");
+        try
+        {
+            await DataService.DeleteAccrualPeriodAsync(accrualPeriodId, yil, ay);
+            await LoadAsync();
+            PublishMessage("Hakediş dönemi hesaplama dahil silindi.");
+        }
+        catch (Exception ex) { PublishMessage("Dönem silme hatası: " + ex.Message); }
     }
 }
