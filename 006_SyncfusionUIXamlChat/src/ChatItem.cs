@@ -253,7 +253,7 @@ namespace Syncfusion.UI.Xaml.Chat
             {
                 // Authors are matched by Name only, so two authors with the same name count as the
                 // current user.
-                if (Author.Name == ParentControl.CurrentUser.Name)
+                if (ParentControl.CurrentUser != null && Author.Name == ParentControl.CurrentUser.Name)
                 {
                     VisualStateManager.GoToState(this, "CurrentUser", false);
                 }
@@ -428,7 +428,8 @@ namespace Syncfusion.UI.Xaml.Chat
             authorDetails = GetTemplateChild("PART_AuthorDetails") as StackPanel;
             editButton = GetTemplateChild("Editing") as Button;
             contentPresenter = GetTemplateChild("presenter") as ContentPresenter;
-            editButton.MouseEnter += EditingButton_PointerEntered;
+            if (editButton != null)
+                editButton.MouseEnter += EditingButton_PointerEntered;
 
             UpdateCurrentOrOtherUser();
 

@@ -14,11 +14,11 @@ namespace Syncfusion.UI.Xaml.Chat
         #region Fields
 
         /// <summary>
-        /// Static, so a DefaultTemplate set on one instance applies to every instance.
+        /// Per instance, like the header template.
         /// </summary>
-        static DataTemplate defaultTemplate;
+        DataTemplate defaultTemplate;
         /// <summary>
-        /// Per instance, unlike the default template.
+        /// Per instance.
         /// </summary>
         DataTemplate headerTemplate;
 

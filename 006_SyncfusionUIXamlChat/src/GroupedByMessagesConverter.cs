@@ -83,11 +83,14 @@ namespace Syncfusion.UI.Xaml.Chat
                 return;
             internalChange = true;
 
-            // Reset clears both the sorted keys and this view, including any header item.
+            // Reset clears both the sorted keys and this view; a header item is put back first.
             if (e.Action == NotifyCollectionChangedAction.Reset)
             {
+                var header = this.FirstOrDefault() as HeaderItem;
                 this.items.Clear();
                 this.Clear();
+                if (header != null)
+                    this.Add(header);
             }
 
             if (e.NewItems != null)

@@ -1092,9 +1092,8 @@ namespace Syncfusion.UI.Xaml.Chat
         {
             FrameworkElement? ele = sender as FrameworkElement;
             ITextMessage? message = null;
-            // Without a SuggestionSelected handler no message is built, and PromptRequest receives
-            // a null message.
-            if (SuggestionSelected != null)
+            // The message is built when either SuggestionSelected or PromptRequest is handled.
+            if (SuggestionSelected != null || PromptRequest != null)
             {
                 // When the viewer raises the tap without arguments, they are rebuilt from the
                 // sender. For a ContentPresenter, its first FrameworkElement descendant supplies
@@ -1107,7 +1106,7 @@ namespace Syncfusion.UI.Xaml.Chat
                     }
                     args = new SuggestionClickedEventArgs(ele.DataContext, ele);
                 }
-                SuggestionSelected.Invoke(this, args);
+                SuggestionSelected?.Invoke(this, args);
                 // The prompt is stamped with local time, which decides its place in the
                 // date-ordered list. Its text is the suggestion's ToString().
                 message = new TextMessage { Author = CurrentUser, DateTime = DateTime.Now, Text = args.Item.ToString() };
@@ -1487,7 +1486,8 @@ namespace Syncfusion.UI.Xaml.Chat
             if (EnableStopResponding)
             {
                 stopResponsePresenter.Visibility = Visibility.Visible;
-                VisualStateManager.GoToState(stopButton, "Normal", true);
+                if (stopButton != null)
+                    VisualStateManager.GoToState(stopButton, "Normal", true);
                 if (IsRequestCancelled)
                 {
                     stopResponsePresenter.Visibility = Visibility.Collapsed;

@@ -11,10 +11,9 @@ namespace Syncfusion.UI.Xaml.Chat
     {
         #region Fields
         /// <summary>
-        /// Static, so every instance without its own template returns the one most recently set on
-        /// any instance.
+        /// Per instance; holds the same template as buttonTemplate.
         /// </summary>
-        private static DataTemplate defaultTemplate;
+        private DataTemplate defaultTemplate;
         private DataTemplate buttonTemplate;
         #endregion
 

@@ -97,7 +97,7 @@ namespace Syncfusion.UI.Xaml.Chat
             layoutRoot = this.GetTemplateChild("layoutRoot") as StackPanel;
             // Checked only when the template is applied. The LinearBox state is entered only if
             // the parent shows the indicator at that moment.
-            if (ParentControl.ShowTypingIndicator)
+            if (ParentControl != null && ParentControl.ShowTypingIndicator)
                 VisualStateManager.GoToState(this, "LinearBox", false);
         }
         #endregion
