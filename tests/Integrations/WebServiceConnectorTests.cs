@@ -65,14 +65,15 @@ public sealed class WebServiceConnectorTests : IDisposable
     [Fact]
     public async Task Dia_UsesApiKeyOnly_AndPersonnelListCarriesReaderColumns()
     {
-        _answer = _ => (200, """[{"TC":"11","ADI":"Ayşe","SOYADI":"Kaya","SICIL":null},{"TC":"22","ADI":"Can","SOYADI":"Ak"}]""");
+        _answer = _ => (200, """[{"TC":"11","ADI":"Ayşe","SOYADI":"Kaya","SICIL":null},{"TC":"22","ADI":"Can","SOYADI":"Ak","IBAN":"TR1"}]""");
 
         var table = await new DiaErpConnector(_baseUrl, "F1", "u", "p", "dia-key").GetPersonelListesiAsync();
 
         Assert.Equal("GET /DIA_PERSONEL_LISTE_SERVICE ||dia-key", _requests.Single());
-        Assert.Equal(new[] { "TC", "ADI", "SOYADI", "SICIL", "AdSoyad" }, table.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+        Assert.Equal(new[] { "TC", "ADI", "SOYADI", "SICIL", "IBAN", "AdSoyad" }, table.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
         Assert.Equal(DBNull.Value, table.Rows[0]["SICIL"]);
         Assert.Equal(DBNull.Value, table.Rows[1]["SICIL"]);
+        Assert.Equal((DBNull.Value, "TR1"), (table.Rows[0]["IBAN"], table.Rows[1]["IBAN"]));
         Assert.Equal(new[] { "Ayşe Kaya", "Can Ak" }, table.Rows.Cast<DataRow>().Select(r => r["AdSoyad"]));
     }
 

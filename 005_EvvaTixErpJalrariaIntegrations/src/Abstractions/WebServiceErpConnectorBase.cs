@@ -141,11 +141,10 @@ public abstract class WebServiceErpConnectorBase : IErpConnector
         }
 
         // Kolon başlıklarını oluştur
-        foreach (var key in items[0].Keys)
+        foreach (var key in items.SelectMany(item => item.Keys).Distinct())
         {
-            // Columns come only from the first object. A key that appears only in a later object
-            // makes row[key] throw, while keys missing from a later object leave DBNull in that
-            // cell.
+            // Columns come from every object, in the order their keys first appear. Keys missing
+            // from an object leave DBNull in that cell.
             table.Columns.Add(key, typeof(string));
         }
 
