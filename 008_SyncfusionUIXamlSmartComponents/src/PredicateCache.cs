@@ -22,12 +22,13 @@ namespace Syncfusion.UI.Xaml.SmartComponents
             return _cache.GetOrAdd(key, _ => factory());
         }
 
-        public static string MakeKey(Type elementType, string mappingName, IEnumerable<FilterPredicate> rules)
+        public static string MakeKey(Type elementType, string mappingName, IEnumerable<FilterPredicate> rules, System.Globalization.CultureInfo culture = null)
         {
-            // A null filter value is written as "?", so a null value and the literal text "?"
-            // produce the same key and share one compiled check.
-            var rulesKey = string.Join("|", rules.Select(r => $"{(int)r.FilterMode}:{(int)r.FilterType}:{(int)r.FilterBehavior}:{r.FilterValue ?? "?"}:{r.IsCaseSensitive}:{(int)r.PredicateType}"));
-            return $"{elementType.FullName}::{mappingName}::{rulesKey}";
+            // A null filter value is written as "?" and any other value after "=", so a null value
+            // and the literal text "?" get different keys.
+            var rulesKey = string.Join("|", rules.Select(r => $"{(int)r.FilterMode}:{(int)r.FilterType}:{(int)r.FilterBehavior}:{(r.FilterValue == null ? "?" : "=" + r.FilterValue)}:{r.IsCaseSensitive}:{(int)r.PredicateType}"));
+            // The culture is part of the key, as the fallback check compiles it in as a constant.
+            return $"{elementType.FullName}::{mappingName}::{rulesKey}::{culture?.Name}";
         }
     }
 }

@@ -69,7 +69,7 @@ namespace Syncfusion.UI.Xaml.SmartComponents
 
             // Cell and row rules share one cache; identical column and rules on both produce the
             // same key and the same delegate.
-            var key = PredicateCache.MakeKey(elementType, column.MappingName, filterPredicates);
+            var key = PredicateCache.MakeKey(elementType, column.MappingName, filterPredicates, culture);
             var del = PredicateCache.GetOrAdd(key, () =>
             {
                 // create lambda type: Func<TElement, bool> (we will compile via generic Lambda invocation)

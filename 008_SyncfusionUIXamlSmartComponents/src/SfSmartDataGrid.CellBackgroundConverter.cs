@@ -230,9 +230,9 @@ namespace Syncfusion.UI.Xaml.SmartComponents
             if (predicate == null)
                 return new SolidColorBrush(Colors.Transparent);
 
-            // The key covers element type, column and rule fields, but not the culture or the
-            // view, so the first compiled check for a key is reused when those differ.
-            var key = PredicateCache.MakeKey(elementType, column.MappingName, filterPredicates);
+            // The key covers element type, column, rule fields and culture, but not the view, so
+            // the first compiled check for a key is reused when the view differs.
+            var key = PredicateCache.MakeKey(elementType, column.MappingName, filterPredicates, culture);
             var del = PredicateCache.GetOrAdd(key, () =>
             {
                 // create lambda type: Func<TElement, bool> (we will compile via generic Lambda invocation)

@@ -57,8 +57,8 @@ namespace Syncfusion.UI.Xaml.SmartComponents
         {
             string result = string.Empty;
             // A new service provider is built from the shared service collection on every request.
-            // Services are resolved fresh each time, and the provider is not disposed here.
-            var provider = SyncfusionAIExtension.Services.BuildServiceProvider();
+            // Services are resolved fresh each time, and the provider is disposed when the request ends.
+            await using var provider = SyncfusionAIExtension.Services.BuildServiceProvider();
             // A missing registration yields null here rather than an exception. That case is
             // treated as missing credentials.
             var chatService = provider.GetService(typeof(IChatInferenceService)) as IChatInferenceService;

@@ -96,8 +96,7 @@ namespace Syncfusion.UI.Xaml.SmartComponents
         private FrameworkElement placeholderBlock;
         private Popup popup;
         private readonly SmartTextEditorInference smartTextEditorInference;
-        private bool isAiRequestInProgress;
-        private bool isTextChangedDuringAIRequest;
+        private int textChangeCount;
         private Window parentWindow;
         private DateTime lastTextChangeTime = DateTime.MinValue;
         #endregion
@@ -108,6 +107,8 @@ namespace Syncfusion.UI.Xaml.SmartComponents
             // Relies on a default style for this type that supplies the PART_ elements.
             DefaultStyleKey = typeof(SfSmartTextEditor);
             this.smartTextEditorInference = new SmartTextEditorInference();
+            // Each editor gets its own list; the metadata default would be one list for all.
+            SetCurrentValue(UserPhrasesProperty, new List<string>());
         }
         #endregion
 
@@ -273,31 +274,35 @@ namespace Syncfusion.UI.Xaml.SmartComponents
         private async Task<string> GetResponseFromAIService()
         {
             var suggestion = string.Empty;
+            // Read before the await, so TextChanged can mark this request stale while it runs,
+            // whatever requests start meanwhile.
+            var changeCount = textChangeCount;
             if (SyncfusionAIExtension.Services != null)
             {
-                // A new service provider is built from the registered services on every request.
-                var provider = SyncfusionAIExtension.Services.BuildServiceProvider();
+                // A new service provider is built from the registered services on every request,
+                // and disposed with what it created when the request ends.
+                await using var provider = SyncfusionAIExtension.Services.BuildServiceProvider();
 
                 if (provider.GetService(typeof(IChatInferenceService)) is IChatInferenceService service
                     && smartTextEditorInference != null)
                 {
-                    // Both flags are set before the await, so TextChanged can mark this request
-                    // stale while it runs.
-                    isAiRequestInProgress = true;
-                    isTextChangedDuringAIRequest = false;
-                    suggestion = await smartTextEditorInference.GetInsertionSuggestionAsync(service, UserRole, UserPhrases, Text);
+                    try
+                    {
+                        suggestion = await smartTextEditorInference.GetInsertionSuggestionAsync(service, UserRole, UserPhrases, Text);
+                    }
+                    catch (Exception)
+                    {
+                        // A failed request (network, credentials) leaves the suggestion empty, so
+                        // FetchSuggestion, an async void, falls back to the phrases instead of throwing.
+                    }
                 }
             }
-            // Cleared on every path, including when no service is registered, so later typing does
-            // not mark a request that never started.
-            isAiRequestInProgress = false;
 
             // A change while awaiting means the reply was built from older Text, so it is dropped.
             // The empty result then sends FetchSuggestion to the phrase fallback, which uses the
             // current Text.
-            if (isTextChangedDuringAIRequest)
+            if (changeCount != textChangeCount)
             {
-                isTextChangedDuringAIRequest = false;
                 return string.Empty;
             }
             return suggestion;
@@ -498,11 +503,20 @@ namespace Syncfusion.UI.Xaml.SmartComponents
                 popup.MouseLeftButtonDown -= OnPopupAcceptClicked;
                 popup.MouseLeftButtonDown += OnPopupAcceptClicked;
             }
+            // OnApplyTemplate runs again when the template is reapplied, so each is replaced too.
+            Loaded -= OnControlLoaded;
             Loaded += OnControlLoaded;
+            Unloaded -= OnControlUnloaded;
+            Unloaded += OnControlUnloaded;
+            TextChanged -= SfSmartTextEditor_TextChanged;
             TextChanged += SfSmartTextEditor_TextChanged;
+            PreviewKeyDown -= SfSmartTextEditor_PreviewKeyDown;
             PreviewKeyDown += SfSmartTextEditor_PreviewKeyDown;
+            GotFocus -= SfSmartTextEditor_GotFocus;
             GotFocus += SfSmartTextEditor_GotFocus;
+            LostFocus -= SfSmartTextEditor_LostFocus;
             LostFocus += SfSmartTextEditor_LostFocus;
+            SizeChanged -= SizeOrLocationChanged;
             SizeChanged += SizeOrLocationChanged;
         }
         /// <summary>
@@ -542,6 +556,19 @@ namespace Syncfusion.UI.Xaml.SmartComponents
             }
         }
 
+        /// <summary>
+        /// Unhooks the window, so repeated loads (e.g. tab switching) do not add handlers; Loaded
+        /// hooks it again.
+        /// </summary>
+        private void OnControlUnloaded(object sender, RoutedEventArgs e)
+        {
+            if (parentWindow == null) return;
+            parentWindow.LocationChanged -= SizeOrLocationChanged;
+            parentWindow.SizeChanged -= SizeOrLocationChanged;
+            parentWindow.StateChanged -= OnWindowStateChanged;
+            parentWindow = null;
+        }
+
         private void SizeOrLocationChanged(object sender, EventArgs e)
         {
             UpdatePopupPosition();
@@ -561,8 +588,7 @@ namespace Syncfusion.UI.Xaml.SmartComponents
         {
             // This must run before the suggestion is cleared and a new fetch scheduled, so the
             // pending reply is discarded.
-            if (isAiRequestInProgress)
-                isTextChangedDuringAIRequest = true;
+            textChangeCount++;
 
             UpdatePlaceholderVisibility();
             SuggestionText = string.Empty;     // clear old suggestion on any change
@@ -693,6 +719,7 @@ namespace Syncfusion.UI.Xaml.SmartComponents
 
                 // Unsubscribe control events
                 Loaded -= OnControlLoaded;
+                Unloaded -= OnControlUnloaded;
                 TextChanged -= SfSmartTextEditor_TextChanged;
                 PreviewKeyDown -= SfSmartTextEditor_PreviewKeyDown;
                 GotFocus -= SfSmartTextEditor_GotFocus;
