@@ -1,5 +1,5 @@
 // Stand-in for the vendor's Syncfusion.Data collection views (the vendor assembly is not served
-// here), written from the calls in 008 only. WPF's ListCollectionView does the filtering, sorting
+// here), written from the calls in Syncfusion.UI.Xaml.SmartComponents only. WPF's ListCollectionView does the filtering, sorting
 // and grouping; a data view source is followed through its ListChanged event.
 using System.Collections;
 using System.ComponentModel;

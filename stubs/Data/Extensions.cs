@@ -1,5 +1,5 @@
 // Stand-in for the vendor's Syncfusion.Data.Extensions (the vendor assembly is not served here),
-// written from the calls in 008 only: builds filter rules into expression trees over a record.
+// written from the calls in Syncfusion.UI.Xaml.SmartComponents only: builds filter rules into expression trees over a record.
 using System.Data;
 using System.Globalization;
 using System.Linq.Expressions;

@@ -1,5 +1,5 @@
 // Stand-in for the vendor's Syncfusion.Data filter types (the vendor assembly is not served here),
-// written from the calls in 008 only.
+// written from the calls in Syncfusion.UI.Xaml.SmartComponents only.
 namespace Syncfusion.Data;
 
 /// <summary>How a rule compares a cell with its value.</summary>

@@ -1,5 +1,5 @@
 // Stand-in for the vendor's grid column, row and cell types (the vendor assembly is not served
-// here), written from the calls in 008 only. WPF's DataGrid column, row and cell do the work.
+// here), written from the calls in Syncfusion.UI.Xaml.SmartComponents only. WPF's DataGrid column, row and cell do the work.
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows;

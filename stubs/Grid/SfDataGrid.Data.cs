@@ -1,5 +1,5 @@
 // Stand-in for the vendor's SfDataGrid, continued (the vendor assembly is not served here): the
-// members 008's smart grid calls. The rows show through a CollectionViewAdv over ItemsSource, which
+// members the smart grid's calls. The rows show through a CollectionViewAdv over ItemsSource, which
 // takes the columns' filter rules and the sort and group descriptions.
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;

@@ -1,5 +1,5 @@
 // Stand-in for the vendor's SfDataGrid (the vendor assembly is not served here; written from this
-// project's calls only). WPF's DataGrid shows the rows; the smart grid (008) adds its own members
+// project's calls only). WPF's DataGrid shows the rows; the smart grid (Syncfusion.UI.Xaml.SmartComponents) adds its own members
 // to this partial class in other files.
 using System.Windows.Controls;
 
