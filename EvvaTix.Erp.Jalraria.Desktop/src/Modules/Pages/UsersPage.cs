@@ -18,7 +18,7 @@ public sealed class UsersPage : ModulePageBase
         var add = ActionButton("+", "Ekle"); var edit = ActionButton("✎", "Düzenle"); var del = ActionButton("×", "Sil");
         add.Click += async (_, _) => await EditAsync(null);
         edit.Click += async (_, _) => await EditAsync(SelectedId(_grid));
-        del.Click += async (_, _) => await DisableAsync();
+        del.Click += async (_, _) => await DeleteAsync();
         var root = Root(); root.Children.Add(GridHeader(_searchBox, new UIElement[] { add, edit, del }, new UIElement[] { ColumnButton(_grid), PrintButton(_grid, "Kullanicilar"), ExportButton(_grid, "Kullanicilar"), RefreshButton(LoadAsync) }));
         Grid.SetRow(_grid, 1); root.Children.Add(_grid); Content = root;
         Loaded += async (_, _) => await LoadAsync();
@@ -33,11 +33,11 @@ public sealed class UsersPage : ModulePageBase
         // The id is supplied by ToParameters; a null id goes into the parameters for a new user.
         await DataService.SaveUserAsync(dlg.ToParameters(id)); await LoadAsync(); PublishMessage("Kullanıcı kaydedildi.");
     }
-    private async Task DisableAsync()
+    private async Task DeleteAsync()
     {
         var id = SelectedId(_grid); if (id is null) { PublishMessage("Silmek için kullanıcı seçiniz."); return; }
         if (!ConfirmDelete("Seçili kullanıcıyı silmek istiyor musunuz?")) return;
-        // Despite the method name, this is a hard delete of the row; the id is passed as a
+        // A hard delete of the row, not a soft delete or a deactivation; the id is passed as a
         // parameter, not concatenated.
         await DataService.ExecuteAsync("delete from dbo.USERTABLE where ID = @id", new Dictionary<string, object?> { ["@id"] = id.Value }); await LoadAsync(); PublishMessage("Kullanıcı silindi.");
     }
