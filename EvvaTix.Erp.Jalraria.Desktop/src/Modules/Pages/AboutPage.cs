@@ -112,10 +112,10 @@ public sealed class AboutPage : UserControl
     /// </summary>
     private void LoadInfo()
     {
-        var asm = Assembly.GetExecutingAssembly().GetName().Version;
+        var version = Assembly.GetExecutingAssembly().GetName().Version;
         // Shows only Major.Minor.Build and leaves out the revision number. If the assembly has no
         // version, a dash is shown instead.
-        _versionText.Text = asm is not null ? $"{asm.Major}.{asm.Minor}.{asm.Build}" : "—";
+        _versionText.Text = version is not null ? $"{version.Major}.{version.Minor}.{version.Build}" : "—";
 
         var settings = _store.Read();
         var result = _licenseService.Validate();
