@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using EvvaTix.Erp.Jalraria.Desktop.Data;
+using EvvaTix.Erp.Jalraria.Domain.Deduction;
 
 namespace EvvaTix.Erp.Jalraria.Desktop.Modules.Pages;
 
@@ -34,7 +35,7 @@ public sealed class DeductionCaseWindow : Window
     {
         _ds = ds; _pub = pub; _caseId = caseId;
         Title = "Kesinti Dosyası"; Width = 1180; Height = 800; ResizeMode = ResizeMode.NoResize; WindowStyle = WindowStyle.None; WindowStartupLocation = WindowStartupLocation.CenterOwner; Background = Brushes.White;
-        _documents = new[] { new CaseDocumentsTab(ds, caseId, 1, "Gelen Evrak"), new CaseDocumentsTab(ds, caseId, 2, "Giden Evrak"), new CaseDocumentsTab(ds, caseId, 3, "Ödeme Dekontu") };
+        _documents = new[] { new CaseDocumentsTab(ds, caseId, (int)DeductionDocumentType.IncomingDocument, "Gelen Evrak"), new CaseDocumentsTab(ds, caseId, (int)DeductionDocumentType.OutgoingDocument, "Giden Evrak"), new CaseDocumentsTab(ds, caseId, (int)DeductionDocumentType.PaymentReceipt, "Ödeme Dekontu") };
         _note.AcceptsReturn = true; _note.TextWrapping = TextWrapping.Wrap;
 
         var left = BankAccountDialog.FormGrid(); var right = BankAccountDialog.FormGrid();
