@@ -37,8 +37,8 @@ namespace Syncfusion.UI.Xaml.Chat
         public ChatItem()
         {
             this.DefaultStyleKey = typeof(ChatItem);
-            this.Loaded += MilaTraItems_Loaded;
-            this.DataContextChanged += MilaTraItems_DataContextChanged;
+            this.Loaded += ChatItems_Loaded;
+            this.DataContextChanged += ChatItems_DataContextChanged;
             this.KeyDown += ChatItems_KeyDown;
             // Each item gets its own collection rather than relying on the property's null
             // default.
@@ -103,7 +103,7 @@ namespace Syncfusion.UI.Xaml.Chat
         /// <summary>
         /// Handles the DataContextChanged event.
         /// </summary>
-        private void MilaTraItems_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        private void ChatItems_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             // Recomputes merging when the item is given a different message.
             UpdateMergeMessage();
@@ -112,7 +112,7 @@ namespace Syncfusion.UI.Xaml.Chat
         /// <summary>
         /// Handles the Loaded event.
         /// </summary>
-        private void MilaTraItems_Loaded(object sender, RoutedEventArgs e)
+        private void ChatItems_Loaded(object sender, RoutedEventArgs e)
         {
             UpdateMergeMessage();
             UpdateCurrentOrOtherUser();
