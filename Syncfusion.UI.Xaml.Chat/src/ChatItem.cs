@@ -266,10 +266,10 @@ namespace Syncfusion.UI.Xaml.Chat
             {
                 // When the host supplies its own view template selector, the bubble's default
                 // background is cleared.
-                var mainGrid = GetTemplateChild("messageContent") as Border;
-                if (mainGrid != null)
+                var messageContent = GetTemplateChild("messageContent") as Border;
+                if (messageContent != null)
                 {
-                    mainGrid.Background = null;
+                    messageContent.Background = null;
                 }
             }
         }
