@@ -17,14 +17,14 @@ namespace Syncfusion.UI.Xaml.Chat
         /// Defaults: enabled, empty tooltip, visible, and the Custom item type.
         /// </summary>
         public static readonly DependencyProperty IsEnabledProperty = DependencyProperty.Register("IsEnabled",
-                                                                                                                         typeof(bool), typeof(ToolbarItemBase), new PropertyMetadata((object)true, null));
+                                                                                                                         typeof(bool), typeof(ToolbarItemBase), new PropertyMetadata(true, null));
 
 
         public static readonly DependencyProperty TooltipProperty = DependencyProperty.Register("Tooltip",
-                                                                                                                         typeof(string), typeof(ToolbarItemBase), new PropertyMetadata((object)string.Empty, null));
+                                                                                                                         typeof(string), typeof(ToolbarItemBase), new PropertyMetadata(string.Empty, null));
 
         public static readonly DependencyProperty VisibleProperty = DependencyProperty.Register("Visible",
-                                                                                                                         typeof(bool), typeof(ToolbarItemBase), new PropertyMetadata((object)true, null));
+                                                                                                                         typeof(bool), typeof(ToolbarItemBase), new PropertyMetadata(true, null));
 
         /// <summary>
         /// No default value, so ItemTemplate is null until set.
@@ -33,7 +33,7 @@ namespace Syncfusion.UI.Xaml.Chat
                                                                                                                           typeof(DataTemplate), typeof(ToolbarItemBase), new PropertyMetadata());
 
         public static readonly DependencyProperty ItemTypeProperty = DependencyProperty.Register("ItemType",
-                                                                                                                         typeof(ToolBarItemType), typeof(ToolbarItemBase), new PropertyMetadata((object)(ToolBarItemType.Custom)));
+                                                                                                                         typeof(ToolBarItemType), typeof(ToolbarItemBase), new PropertyMetadata(ToolBarItemType.Custom));
 
         #endregion
 
