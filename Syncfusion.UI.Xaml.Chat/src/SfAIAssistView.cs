@@ -1612,15 +1612,14 @@ namespace Syncfusion.UI.Xaml.Chat
                     {
                         if (toolbarItem != null)
                         {
-                            var responseToolbarItem = toolbarItem;
-                            if (responseToolbarItem.ItemType == item.ItemType) // set IsLiked value for clicked item
+                            if (toolbarItem.ItemType == item.ItemType) // set IsLiked value for clicked item
                             {
-                                responseToolbarItem.IsLiked = item.ItemType == ToolBarItemType.Like;
+                                toolbarItem.IsLiked = item.ItemType == ToolBarItemType.Like;
                             }
-                            else if ((item.ItemType == ToolBarItemType.Like && responseToolbarItem.ItemType == ToolBarItemType.Dislike) ||
-                                     (item.ItemType == ToolBarItemType.Dislike && responseToolbarItem.ItemType == ToolBarItemType.Like)) // set IsLiked value for another item
+                            else if ((item.ItemType == ToolBarItemType.Like && toolbarItem.ItemType == ToolBarItemType.Dislike) ||
+                                     (item.ItemType == ToolBarItemType.Dislike && toolbarItem.ItemType == ToolBarItemType.Like)) // set IsLiked value for another item
                             {
-                                responseToolbarItem.IsLiked = null;
+                                toolbarItem.IsLiked = null;
                             }
                         }
                     }
