@@ -1370,7 +1370,7 @@ namespace Syncfusion.UI.Xaml.Chat
         {
             if (sender is SfAIAssistView sfAIAssistView)
             {
-                if (sfAIAssistView != null && sfAIAssistView != null)
+                if (sfAIAssistView != null)
                 {
                     // Any value that is not an ObservableCollection of InputToolbarItem is treated
                     // as null.
