@@ -176,8 +176,7 @@ namespace Syncfusion.UI.Xaml.Chat
                 var list = new ObservableCollection<TItem>();
                 foreach (var m in g) list.Add(m);
 
-                var c = new GroupedMessages<TKey, TItem>(g.Key, list);
-                this.Add(c);
+                this.Add(new GroupedMessages<TKey, TItem>(g.Key, list));
             }
             this.internalChange = false;
         }
