@@ -7,7 +7,7 @@ namespace Syncfusion.UI.Xaml.Markdown
 {
     /// <summary>
     /// The look of a rendered document: one settings object for each kind of element. Apply gives
-    /// each element that NorneLia built the look of the settings its tag names.
+    /// each element that SfMarkdownViewer built the look of the settings its tag names.
     /// </summary>
     internal class MarkdownStyleSettings
     {

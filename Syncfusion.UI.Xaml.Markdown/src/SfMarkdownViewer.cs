@@ -18,19 +18,19 @@ namespace Syncfusion.UI.Xaml.Markdown
     /// <summary>
     /// Represents a control that displays markdown content.
     /// </summary>
-    public class NorneLia : Control
+    public class SfMarkdownViewer : Control
     {
         /// <summary>
         /// Identifies the Source dependency property.
         /// </summary>
         public static readonly DependencyProperty SourceProperty =
-            DependencyProperty.Register("Source", typeof(string), typeof(NorneLia), new PropertyMetadata(string.Empty, new PropertyChangedCallback(OnMarkdownSourceChanged)));
+            DependencyProperty.Register("Source", typeof(string), typeof(SfMarkdownViewer), new PropertyMetadata(string.Empty, new PropertyChangedCallback(OnMarkdownSourceChanged)));
 
         /// <summary>
         /// Identifies the Settings DependencyProperty
         /// </summary>
         internal static readonly DependencyProperty SettingsProperty =
-            DependencyProperty.Register("Settings", typeof(MarkdownStyleSettings), typeof(NorneLia));
+            DependencyProperty.Register("Settings", typeof(MarkdownStyleSettings), typeof(SfMarkdownViewer));
 
         /// <summary>
         /// Open lists, innermost on top. Its count equals ListLevel + 1 of the last list paragraph.
@@ -43,7 +43,7 @@ namespace Syncfusion.UI.Xaml.Markdown
         /// Identifies the DependencyProperty.
         /// </summary>
         public static readonly System.Windows.DependencyProperty MermaidBlockTemplateProperty =
-            DependencyProperty.Register("MermaidBlockTemplate", typeof(System.Windows.DataTemplate), typeof(NorneLia));
+            DependencyProperty.Register("MermaidBlockTemplate", typeof(System.Windows.DataTemplate), typeof(SfMarkdownViewer));
 
         /// <summary>
         /// Open block-quote sections, innermost on top. Its count matches the BlockQuoteLevel of
@@ -61,13 +61,13 @@ namespace Syncfusion.UI.Xaml.Markdown
         private bool isPreviousParagraphQuoted;
 
         /// <summary>
-        /// Initializes a new instance of the NorneLia class.
+        /// Initializes a new instance of the SfMarkdownViewer class.
         /// </summary>
-        public NorneLia()
+        public SfMarkdownViewer()
         {
             // The default style for this type must supply a template with PART_Content, or nothing
             // is ever rendered.
-            this.DefaultStyleKey = typeof(NorneLia);
+            this.DefaultStyleKey = typeof(SfMarkdownViewer);
             // Settings has no default value in its metadata, so each instance gets its own
             // settings object here rather than sharing one.
             if (this.Settings == null)
@@ -127,7 +127,7 @@ namespace Syncfusion.UI.Xaml.Markdown
         /// </summary>
         private static void OnMarkdownSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (d is NorneLia markdownViewer)
+            if (d is SfMarkdownViewer markdownViewer)
             {
                 markdownViewer.UpdateDisplay();
             }

@@ -1,4 +1,4 @@
 using System.Windows;
 
-// The default style of NorneLia is in Themes/Generic.xaml of this assembly.
+// The default style of SfMarkdownViewer is in Themes/Generic.xaml of this assembly.
 [assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]

@@ -1,5 +1,5 @@
 // Stand-in for the vendor's Syncfusion.Office.Markdown document model, which is not available
-// here: the blocks and inlines that the markdown viewer (NorneLia) walks, filled by
+// here: the blocks and inlines that the markdown viewer (SfMarkdownViewer) walks, filled by
 // MarkdownDocument from Markdig's parse.
 namespace Syncfusion.Office.Markdown;
 
