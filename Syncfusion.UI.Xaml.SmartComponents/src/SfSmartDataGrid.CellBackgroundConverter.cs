@@ -142,8 +142,8 @@ namespace Syncfusion.UI.Xaml.SmartComponents
             // Display-text rules use the display accessor and all others use the value accessor;
             // when that accessor is null the library's default predicate is built.
             var lambdaExpression = filterPredicate.FilterMode == ColumnFilter.DisplayText
-                ? (Delegate)displayLambda
-                : (Delegate)valueLambda;
+                ? displayLambda
+                : valueLambda;
             if (lambdaExpression == null)
             {
                 return source.Predicate(
