@@ -68,14 +68,13 @@ namespace Syncfusion.UI.Xaml.SmartComponents
                         continue;
 
                     // Build: FallbackCompare.CompareObjects(value, rule.FilterValue, rule.FilterType, rule.IsCaseSensitive, culture)
-                    var leftObj = valueAsObject; // expression of type object
                     var rightObj = Expression.Constant(rule.FilterValue, typeof(object));
                     var opConst = Expression.Constant(rule.FilterType, typeof(FilterType));
                     var caseConst = Expression.Constant(rule.IsCaseSensitive, typeof(bool));
                     var cultureConst = Expression.Constant(culture, typeof(System.Globalization.CultureInfo));
 
                     var helperMethod = typeof(FallbackCompare).GetMethod(nameof(FallbackCompare.CompareObjects), BindingFlags.Public | BindingFlags.Static);
-                    body = Expression.Call(helperMethod, leftObj, rightObj, opConst, caseConst, cultureConst);
+                    body = Expression.Call(helperMethod, valueAsObject, rightObj, opConst, caseConst, cultureConst);
                 }
 
                 if (orGroup == null)

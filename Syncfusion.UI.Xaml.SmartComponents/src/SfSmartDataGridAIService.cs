@@ -45,8 +45,7 @@ namespace Syncfusion.UI.Xaml.SmartComponents
             // with surrounding whitespace dropped. A reply that is not valid JSON makes
             // JsonDocument.Parse throw a JsonException here, outside the try above.
             using var jsonDocument = JsonDocument.Parse(response);
-            string jsonResult = jsonDocument.RootElement.GetRawText();
-            return jsonResult;
+            return jsonDocument.RootElement.GetRawText();
         }
 
         /// <summary>
@@ -261,13 +260,11 @@ Examples of MESSAGE outputs (no grid changes):
                 json = "[]";
             }
 
-            var messages = new List<Microsoft.Extensions.AI.ChatMessage>
+            return new List<Microsoft.Extensions.AI.ChatMessage>
             {
                 new Microsoft.Extensions.AI.ChatMessage(Microsoft.Extensions.AI.ChatRole.System, systemPrompt),
                 new Microsoft.Extensions.AI.ChatMessage(Microsoft.Extensions.AI.ChatRole.User, userQuery + "\n\nContext:\n" + json)
             };
-
-            return messages;
         }
 
         private static async Task ShowCredentialAlertAsync()
